@@ -1,0 +1,37 @@
+using System;
+using System.Data;
+using System.Data.OleDb;
+
+namespace NDO.Driver
+{
+	public class SqlOledbDriver : OledbDriver
+	{
+		private Dialect dialect = new MsSql2000Dialect();
+
+		public override Dialect Dialect
+		{
+			set{}
+			get{return this.dialect;}
+		}
+			/// <summary>
+			/// Rows for names starting with "dt_" and names ending in ";0" are rejected; for the
+			/// rest, trailing ';' and '1' characters are trimmed.
+			/// </summary>
+			protected override bool IsCheckPass(DataRow row)
+			{
+				string name = (string)row["PROCEDURE_NAME"];
+				if (name.StartsWith("dt_")) 
+				{
+					return false;
+				}
+				if (name.EndsWith(";0")) 
+				{
+					return false;
+				}
+				// TrimEnd removes every trailing ';' or '1', not just one ";1" suffix, so
+				// "proc1;1" becomes "proc".
+				row["PROCEDURE_NAME"] = name.TrimEnd(';', '1');
+				return true;
+			}
+	}
+}
