@@ -87,7 +87,7 @@ namespace NDO
 			return str;
 		}
 
-		private static bool IsNumeric (object v)
+		internal static bool IsNumeric (object v)
 		{
 			return v is sbyte || v is byte || v is short || v is ushort
 				|| v is int || v is uint || v is long || v is ulong

@@ -2,7 +2,6 @@ namespace NDO
 {
 	using System;
 
-	using NDOInterface;
 
 	/// <summary>
 	/// 默认表架构类

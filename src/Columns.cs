@@ -2,7 +2,6 @@ namespace NDO
 {
 	using System;
 
-	using NDOInterface;
 	
 	/// <summary>
 	/// 类Colums实现规定表的那些字段被读取，并且

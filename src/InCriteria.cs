@@ -142,7 +142,7 @@ internal class InCriteria : AbtractCriteria
             {
                 foreach (object val in values)
                 {
-                    ret = AppendVal(ref ret, val);
+                    ret = AppendVal(ref ret, val) + ",";
                 }
                 ret = ret.Remove(ret.Length - 1, 1);
                 ret += "))";

@@ -4,7 +4,6 @@ namespace NDO
 	using System.Collections;
 	using System.Collections.Specialized;
 
-	using NDOInterface;
 
 	/// <summary>
 	/// 自定义的数据库表架构集合，继承自NameObjectCollectionBase集合类

@@ -68,7 +68,7 @@ namespace NDO
             }
             else if (driver.DbSchema.ViewList.Contains(tableName))
             {
-                IsView = false;
+                IsView = true;
                 table = driver.GetViewSchema(tableName);
             }
             else

@@ -4,7 +4,6 @@ namespace NDO
 	using System.Data;
 	using System.Data.Common;
 	using System.Text;
-	using NDO.Mapping;
 
 	/// <summary>
 	/// 条件编辑器
@@ -161,9 +160,8 @@ namespace NDO
 				}
 				else
 				{
-					foreach(System.Collections.DictionaryEntry de in query.Joins)
+					foreach(Join j in query.Joins)
 					{
-						Join j = de.Value as Join;
 						if(tableName == j.Table || tableName == j.alias)
 						{
 							try

@@ -158,7 +158,7 @@ namespace NDO
 				else
 				{
 					sqlQuery = AppendVal(ref sqlQuery,paramValue) + " AND ";
-					sqlQuery += AppendVal(ref sqlQuery, anotherParamValue);
+					AppendVal(ref sqlQuery, anotherParamValue);
 				}
 
 				sqlQuery += ")";

@@ -1,6 +1,5 @@
 namespace NDO
 {
-	using NDOInterface;
 	/// <summary>
 	/// 数据库表架构，包含表中表列的详细信息。
 	/// </summary>

@@ -121,8 +121,8 @@ namespace NDO
 				condition.TableName = this.query.MainTable;
 			condition.Query = query;
 			// Stored alongside And conditions, in the same ordered list, so the order of calls
-			// decides the order in the SQL.
-			criterias.Add( Ex.Not( condition ) );
+			// decides the order in the SQL. It is joined with AND, as the And conditions are.
+			criterias.Add( Ex.And( Ex.Not( condition ) ) );
 			return this;
 		}
 

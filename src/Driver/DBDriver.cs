@@ -54,6 +54,10 @@ namespace NDO.Driver
 		#region DBSChema
 		protected static Hashtable Caches = Hashtable.Synchronized(new Hashtable());
 		/// <summary>
+		/// What the schema readers put after each quoted column name of strColumns.
+		/// </summary>
+		protected static readonly string ColumnSeparator = "," + Environment.NewLine + "\t";
+		/// <summary>
 		/// The cache key comes from the connection string, so drivers sharing the same string share
 		/// one DbSchema across instances.
 		/// </summary>
@@ -303,6 +307,9 @@ namespace NDO.Driver
 					break;
 				case "oracle":
 					provider = new OracleClientDriver();
+					break;
+				case "mysql":
+					provider = new MySqlDriver();
 					break;
 			}
 			provider.ConnectionString = connectionString ;
@@ -867,10 +874,10 @@ namespace NDO.Driver
 						strb.Append(Quote(col.Name)).Append(",").Append( System.Environment.NewLine).Append("\t");
 					}
 				}
-				// Each column appends ",", a newline and a tab; removing the last 4 chars assumes
-				// a two-char newline ("\r\n"), giving 1 + 2 + 1 = 4. With no columns the builder
-				// is empty and this throws, which the catch below logs.
-				strb.Remove(strb.Length-4,4);
+				// Each column appends ",", a newline and a tab; the last of these separators is
+				// stripped, whatever the length of the platform's newline. With no columns the
+				// builder is empty and this throws, which the catch below logs.
+				strb.Remove(strb.Length-ColumnSeparator.Length,ColumnSeparator.Length);
 				ts.strColumns = strb.ToString();
 
 				using(DataTable indexTable = conn.GetOleDbSchemaTable(System.Data.OleDb.OleDbSchemaGuid.Indexes, t2))
@@ -954,7 +961,7 @@ namespace NDO.Driver
 				// Strips the trailing "," + newline + tab left by the last column, as in
 				// GetTableSchema. An empty view leaves the builder empty, and this throws into the
 				// catch.
-				strb.Remove(strb.Length-4,4);
+				strb.Remove(strb.Length-ColumnSeparator.Length,ColumnSeparator.Length);
 				vs.strColumns = strb.ToString();				
 			}
 			catch(Exception e)
@@ -1275,6 +1282,208 @@ namespace NDO.Driver
       get{ return false; }
 		}
 
+		private Dialect dialect = new MySqlDialect();
+		/// <summary>
+		/// Always MySqlDialect: the setter ignores assigned values.
+		/// </summary>
+		public override Dialect Dialect
+		{
+			get {return dialect;}
+			set{}
+		}
+
+		/// <summary>
+		/// The provider's command builder derives no return value for a procedure, so the user
+		/// parameters start at 0.
+		/// </summary>
+		public override int UserParametersStartIndex
+		{
+			get{return 0;}
+		}
+
+		/// <summary>
+		/// Hands the command to MySqlCommandBuilder.DeriveParameters of the provider assembly.
+		/// </summary>
+		public override void DeriveParameters(IDbCommand cmd)
+		{
+			Type builder = ConnectionType.Assembly.GetType("MySql.Data.MySqlClient.MySqlCommandBuilder");
+			try
+			{
+				builder.GetMethod("DeriveParameters").Invoke(null, new object[]{cmd});
+			}
+			catch(System.Reflection.TargetInvocationException e)
+			{
+				throw e.InnerException;
+			}
+		}
+
+		#region ISchemaProvider Members
+		private static ILog log = LogManager.GetLogger(typeof(MySqlDriver));
+		private const string SqlForAllTables = "SELECT TABLE_NAME FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_TYPE = 'BASE TABLE' ORDER BY TABLE_NAME";
+		private const string SqlForAllViews = "SELECT TABLE_NAME FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE() AND TABLE_TYPE = 'VIEW' ORDER BY TABLE_NAME";
+		private const string SqlForAllProcedures = "SELECT ROUTINE_NAME FROM information_schema.ROUTINES WHERE ROUTINE_SCHEMA = DATABASE() AND ROUTINE_TYPE = 'PROCEDURE' ORDER BY ROUTINE_NAME";
+		private const string SqlForColumnInfoList = "SELECT COLUMN_NAME AS Name, DATA_TYPE AS ColumnType, CHARACTER_MAXIMUM_LENGTH AS Length, "
+			+ "NUMERIC_PRECISION AS `Precision`, NUMERIC_SCALE AS Scale, IS_NULLABLE AS IsNullable, COLUMN_DEFAULT AS DefaultValue, "
+			+ "COLUMN_COMMENT AS Comment, EXTRA AS Extra, ORDINAL_POSITION AS `Order` FROM information_schema.COLUMNS "
+			+ "WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @tbName ORDER BY ORDINAL_POSITION";
+		private const string SqlForIndex = "SELECT COLUMN_NAME AS ColumnName FROM information_schema.KEY_COLUMN_USAGE "
+			+ "WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @tbName AND CONSTRAINT_NAME = 'PRIMARY' ORDER BY ORDINAL_POSITION";
+		private const string SqlForFKs = "SELECT TABLE_NAME AS FK_TABLE_NAME, COLUMN_NAME AS FK_COLUMN_NAME, REFERENCED_COLUMN_NAME AS PK_COLUMN_NAME "
+			+ "FROM information_schema.KEY_COLUMN_USAGE WHERE TABLE_SCHEMA = DATABASE() AND REFERENCED_TABLE_NAME = @tbName";
+
+		private void LoadColumn(DataRow row, BaseColumnSchema col)
+		{
+			col.ColumnType = row["ColumnType"].ToString();
+			col.SystemType = col.ColumnType;
+			col.Order = short.Parse(row["Order"].ToString());
+			// The long text and blob types report more characters than an int holds.
+			col.Length = row.IsNull("Length") ? 0 : (int)Math.Min(long.Parse(row["Length"].ToString()), int.MaxValue);
+			col.Precision = row.IsNull("Precision") ? 0 : int.Parse(row["Precision"].ToString());
+			col.Scale = row.IsNull("Scale") ? 0 : int.Parse(row["Scale"].ToString());
+			col.IsNullable = row["IsNullable"].ToString() == "YES";
+			col.DefaultValue = row.IsNull("DefaultValue") ? "" : row["DefaultValue"].ToString();
+			col.Comment = row.IsNull("Comment") ? "" : row["Comment"].ToString();
+			if(col is ColumnSchema)
+			{
+				((ColumnSchema)col).IsIndentity = row["Extra"].ToString().ToLower().IndexOf("auto_increment") > -1;
+			}
+			this.Dialect.CheckColumn(col);
+		}
+
+		/// <summary>
+		/// Reads the columns of a table or view into the schema and returns strColumns.
+		/// </summary>
+		private string LoadColumns(DataTable table, BasicTableSchema schema)
+		{
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
+			foreach(DataRow row in table.Rows)
+			{
+				BaseColumnSchema col = schema is TableSchema ? (BaseColumnSchema)new ColumnSchema() : new ViewColumnSchema();
+				col.Name = row["Name"].ToString();
+				schema.Columns.Add(col);
+				LoadColumn(row, col);
+				sb.Append(Quote(col.Name)).Append(ColumnSeparator);
+			}
+			// With no columns the builder is empty and this throws, which the callers log.
+			sb.Remove(sb.Length-ColumnSeparator.Length,ColumnSeparator.Length);
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Cached like the other drivers: the schema is registered before it is read, so a failed
+		/// read stays cached as it is.
+		/// </summary>
+		public override TableSchema GetTableSchema(string tableName)
+		{
+			if(DbSchema.Tables[tableName]!=null)
+			{
+				return DbSchema.Tables[tableName];
+			}
+			TableSchema ts = new TableSchema();
+			ts.Name = tableName;
+			DbSchema.Tables.Add(ts);
+			try
+			{
+				// Three result sets in this order: columns, primary key columns, and the foreign
+				// keys of other tables that point at this one.
+				using(DataSet ds = NDOManager.GetInstance(this).CreateStatement(SqlForColumnInfoList + ";" + SqlForIndex + ";" + SqlForFKs).MakeInParam("tbName", tableName).GetDataSet())
+				{
+					ts.strColumns = LoadColumns(ds.Tables[0], ts);
+					foreach(DataRow row in ds.Tables[1].Rows)
+					{
+						ColumnSchema cs = ts.Columns[row["ColumnName"].ToString()];
+						cs.IsPK = true;
+						ts.key.Columns.Add(cs);
+					}
+					foreach(DataRow row in ds.Tables[2].Rows)
+					{
+						RelationSchema rs = new RelationSchema();
+						rs.PrimaryKeyTable = ts.Name;
+						rs.PrimaryKeyColumn = row["PK_COLUMN_NAME"].ToString();
+						rs.ForeignKeyTable = row["FK_TABLE_NAME"].ToString();
+						rs.ForeignKeyColumn = row["FK_COLUMN_NAME"].ToString();
+						ts.Relations.Add(rs);
+					}
+				}
+			}
+			catch(Exception e)
+			{
+				log.Error(e.Message,e);
+			}
+			return ts;
+		}
+
+		public override ViewSchema GetViewSchema(string vwName)
+		{
+			if(DbSchema.Views[vwName]!=null)
+			{
+				return DbSchema.Views[vwName];
+			}
+			ViewSchema vs = new ViewSchema();
+			vs.Name = vwName;
+			DbSchema.Views.Add(vwName,vs);
+			try
+			{
+				using(DataTable table = NDOManager.GetInstance(this).CreateStatement(SqlForColumnInfoList).MakeInParam("tbName", vwName).GetDataTable())
+				{
+					vs.strColumns = LoadColumns(table, vs);
+				}
+			}
+			catch(Exception e)
+			{
+				log.Error(e.Message,e);
+			}
+			return vs;
+		}
+
+		private StringCollection GetNames(INDOManager nm, string sql)
+		{
+			StringCollection list = new StringCollection();
+			try
+			{
+				using(IDataReader dr = nm.CreateStatement(sql).GetReader())
+				{
+					while(dr.Read())
+					{
+						list.Add(dr.GetValue(0).ToString());
+					}
+				}
+			}
+			catch(Exception e)
+			{
+				log.Error(e.Message,e);
+			}
+			return list;
+		}
+
+		internal override StringCollection GetTableList(INDOManager nm)
+		{
+			return GetNames(nm, SqlForAllTables);
+		}
+
+		public override StringCollection GetTableList()
+		{
+			return DbSchema.TableList;
+		}
+
+		internal override StringCollection GetViewList(INDOManager nm)
+		{
+			return GetNames(nm, SqlForAllViews);
+		}
+
+		public override StringCollection GetViewList()
+		{
+			return DbSchema.ViewList;
+		}
+
+		/// <summary>
+		/// Read on every call; procedures are not cached.
+		/// </summary>
+		public override StringCollection GetSPList()
+		{
+			return GetNames(NDOManager.GetInstance(this), SqlForAllProcedures);
+		}
+		#endregion
 	}
 	#endregion
 

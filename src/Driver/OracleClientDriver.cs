@@ -186,7 +186,7 @@ namespace NDO.Driver
 			this.Dialect.CheckColumn(col);
 		}
 	
-		private void LoadAllColumns(NDOManager.INDOManager nm,TableSchema tb)
+		private void LoadAllColumns(INDOManager nm,TableSchema tb)
 		{
 			StringBuilder sb=new StringBuilder();
 			using(IDataReader colReader=nm.CreateStatement(SqlForColumnInfoList).MakeInParam("tbName",tb.Name).GetReader())
@@ -203,14 +203,14 @@ namespace NDO.Driver
 				}
 			}
 			// Each column appends its quoted name, a comma, a newline and a tab, so removing the
-			// last four characters drops the trailing separator; for two columns A and B this
+			// last separator drops the trailing one; for two columns A and B this
 			// leaves the quoted A, comma, newline, tab, quoted B. When the table has no columns
 			// the builder is empty and this call throws, which GetTableSchema catches and logs.
-			sb.Remove(sb.Length-4,4);
+			sb.Remove(sb.Length-ColumnSeparator.Length,ColumnSeparator.Length);
 			tb.strColumns=sb.ToString();
 		}
 
-		private void LoadPKs(NDOManager.INDOManager nm,TableSchema tb)
+		private void LoadPKs(INDOManager nm,TableSchema tb)
 		{
 			using(IDataReader pkReader=nm.CreateStatement(SqlForIndex).MakeInParam("tbName",tb.Name).GetReader())
 			{
@@ -224,7 +224,7 @@ namespace NDO.Driver
 				}
 			}
 		}
-		private void LoadFKs(NDOManager.INDOManager nm,TableSchema tb)
+		private void LoadFKs(INDOManager nm,TableSchema tb)
 		{
 		}
 
@@ -232,7 +232,7 @@ namespace NDO.Driver
 		/// 取数据库表名
 		/// </summary>
 		/// <returns></returns>
-		internal override StringCollection GetTableList(NDOManager.INDOManager nm)
+		internal override StringCollection GetTableList(INDOManager nm)
 		{
 			StringCollection tbNames=new StringCollection();
 			try
@@ -266,7 +266,7 @@ namespace NDO.Driver
 		/// 取数据库视图列表
 		/// </summary>
 		/// <returns></returns>
-		internal override StringCollection GetViewList(NDOManager.INDOManager nm)
+		internal override StringCollection GetViewList(INDOManager nm)
 		{
 			StringCollection vwNames=new StringCollection();
 			try
@@ -321,7 +321,7 @@ namespace NDO.Driver
 			this.DbSchema.Tables.Add(tb);
 			try
 			{
-				using(NDOManager.INDOManager nm=NDOManager.GetInstance(this))  
+				using(INDOManager nm=NDOManager.GetInstance(this))  
 				{				
 					// The same manager runs all three catalogue queries, so it is kept open
 					// between them.

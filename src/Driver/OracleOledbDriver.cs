@@ -17,7 +17,7 @@ namespace NDO.Driver
 		/// <summary>
 		/// 返回SQL方言类
 		/// </summary>
-		public override NDO.Driver.Dialect Dialect
+		public override Dialect Dialect
 		{
 			get
 			{

@@ -223,10 +223,9 @@ namespace NDO.Driver
 								sb.Append(this.Quote(colSchema.Name)).Append(",").Append(Environment.NewLine).Append("\t");
 							}
 							// Each column adds a quoted name, a comma, Environment.NewLine and a
-							// tab; on Windows that is 4 characters, so this strips the trailing
-							// ",\r\n\t". With no columns the builder is empty and Remove throws,
-							// which the catch below logs.
-							sb.Remove(sb.Length-4,4);
+							// tab, so this strips the trailing separator. With no columns the
+							// builder is empty and Remove throws, which the catch below logs.
+							sb.Remove(sb.Length-ColumnSeparator.Length,ColumnSeparator.Length);
 							tbSchema.strColumns = sb.ToString();
 							ColumnSchema cs;
 							foreach(DataRow dr in ds.Tables[1].Rows)
@@ -290,9 +289,9 @@ namespace NDO.Driver
 							sb.Append(this.Quote(colSchema.Name)).Append(",").Append(Environment.NewLine).Append("\t");
 						}
 					}
-					// Strips the trailing separator of 4 characters, as for tables; a view with no
-					// columns throws here and is only logged.
-					sb.Remove(sb.Length-4,4);
+					// Strips the trailing separator, as for tables; a view with no columns throws
+					// here and is only logged.
+					sb.Remove(sb.Length-ColumnSeparator.Length,ColumnSeparator.Length);
 					vwSchema.strColumns = sb.ToString();
 				}
 				catch(Exception ex)
