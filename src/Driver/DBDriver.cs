@@ -1113,7 +1113,7 @@ namespace NDO.Driver
 				string pathToAssemblies = AppDomain.CurrentDomain.BaseDirectory;
 				foreach (string dll in System.IO.Directory.GetFiles(pathToAssemblies)) 
 				{
-					if(dll.ToLower().IndexOf(".dll")!=-1)
+					if(dll.ToLower().EndsWith(".dll"))
 					{
 						System.Reflection.Assembly asm = System.Reflection.Assembly.LoadFile(dll);
 						if(SearchProviderType(asm, providerAssemblyName,connectionTypeName,dataParameterTypeName,commandTypeName,dataAdapterTypeName))
