@@ -27,5 +27,91 @@ namespace NDO.Tests
 			Assert.Equal(3, db.CreateStatement(sql).MakeInParam("age", 28).GetDataView().Count);
 			Assert.Equal(2, db.CreateStatement("UPDATE Person SET note = @note WHERE dept_id = @dept").MakeInParam("note", "x").MakeInParam("dept", 1).Update());
 		}
+
+		[Fact]
+		public void ParametersComeAsDictionaryOrNdoParameters()
+		{
+			INDOManager db = TestDb.Reset();
+			Hashtable ages = new Hashtable();
+			ages["age"] = 30;
+			Assert.Equal(3, db.CreateStatement("SELECT * FROM Person WHERE age >= @age").GetDataTableByParams(ages).Rows.Count);
+			NDOParameter[] ps = { new NDOParameter("name", "zed", DbType.String, 50, ParameterDirection.Input) };
+			Assert.True(db.CreateStatement("UPDATE Person SET name = @name WHERE id = 1").NonQueryBool(ps));
+			Assert.False(db.CreateStatement("UPDATE Person SET name = @name WHERE id = 99").NonQueryBool(ps));
+			Assert.Equal("zed", db.CreateStatement("SELECT name FROM Person WHERE id = @id").MakeParam("id", 1, DbType.Int32, 4, ParameterDirection.Input).GetScalar());
+		}
+
+		[Fact]
+		public void FillsTheCallersDataSetAndTable()
+		{
+			INDOManager db = TestDb.Reset();
+			DataSet ds = new DataSet();
+			db.CreateStatement("SELECT * FROM Person").FillDataSet(ds, "p");
+			Assert.Null(ds.Tables["p"]);
+			ds.Tables.Add("p");
+			db.CreateStatement("SELECT * FROM Person").FillDataSet(ds, "p");
+			Assert.Equal(5, ds.Tables["p"].Rows.Count);
+			DataTable tb = new DataTable();
+			db.CreateStatement("SELECT * FROM Dept").FillDataTable(tb);
+			Assert.Equal(2, tb.Rows.Count);
+		}
+
+		[Fact]
+		public void AutoTransCommitsOrRollsBack()
+		{
+			TestDb.Reset();
+			INDOManager db = NDOManager.GetInstance(NDO.Driver.DBDriver.GetInstance("mysql", TestDb.ConnectionString));
+			db.AutoClose = false;
+			IStatement stmt = db.CreateStatement("DELETE FROM Person WHERE id = 5");
+			stmt.AutoTrans = true;
+			stmt.Update();
+			Assert.NotNull(db.Transaction);
+			db.Rollback();
+			Assert.Equal(5L, Convert.ToInt64(db.CreateStatement("SELECT COUNT(*) FROM Person").GetScalar()));
+
+			db.BeginTransaction();
+			db.CreateStatement("DELETE FROM Person WHERE id = 5").Update();
+			db.Commit();
+			db.Close();
+			Assert.Equal(4L, Convert.ToInt64(NDOManager.Instance.CreateStatement("SELECT COUNT(*) FROM Person").GetScalar()));
+		}
+
+		[Fact]
+		public void AutoCloseClosesTheConnectionAfterEachRun()
+		{
+			INDOManager db = TestDb.Reset();
+			db.CreateStatement("SELECT 1").GetScalar();
+			Assert.False(db.IsOpen());
+			IDataReader reader = db.CreateStatement("SELECT * FROM Person").GetReader();
+			Assert.True(db.IsOpen());
+			db.CloseReader(ref reader);
+			Assert.Null(reader);
+			Assert.False(db.IsOpen());
+
+			db.AutoClose = false;
+			db.CreateStatement("SELECT 1").GetScalar();
+			Assert.True(db.IsOpen());
+			db.Close();
+			Assert.False(db.IsOpen());
+		}
+
+		[Fact]
+		public void ParameterCacheServesRepeatedStatements()
+		{
+			INDOManager db = TestDb.Reset();
+			db.IsEnableParamCache = true;
+			string sql = "SELECT name FROM Person WHERE id = @id";
+			Assert.Equal("ann", db.CreateStatement(sql).MakeInParam("id", 1).GetScalar());
+			Assert.Equal("bob", db.CreateStatement(sql).MakeInParam("id", 2).GetScalar());
+		}
+
+		[Fact]
+		public void EmptyCommandTextIsRefused()
+		{
+			INDOManager db = TestDb.Reset();
+			Assert.Throws<ArgumentException>(() => db.CreateStatement(""));
+			Assert.Throws<ArgumentException>(() => db.CreateStatement().MakeInParam("id", 1));
+			Assert.Throws<ArgumentException>(() => db.CreateStatement().GetScalar());
+		}
 	}
 }
