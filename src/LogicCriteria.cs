@@ -22,12 +22,14 @@ namespace NDO
 		}
 
 		/// <summary>
-		/// An inner criterion renders on this one's query and, when it names no table, this
-		/// one's table.
+		/// An inner criterion with no query or table of its own takes this one's.
 		/// </summary>
 		protected void Bind(ICriteria criteria)
 		{
-			criteria.Query = query;
+			if (criteria.Query == null)
+			{
+				criteria.Query = query;
+			}
 			if (criteria.TableName == null || criteria.TableName.Trim() == "")
 			{
 				criteria.TableName = tableName;
