@@ -78,12 +78,18 @@ namespace NDO
         }
 
         /// <summary>
-        /// Where-clause sources are checked in a fixed order: a non-blank filter, then a where
-        /// object, then a non-empty condition; with none of them the select matches on set columns.
+        /// With aggregates the select is Query's. Otherwise where-clause sources are checked in a
+        /// fixed order: a non-blank filter, then a where object, then a non-empty condition; with
+        /// none of them the select matches on set columns.
         /// </summary>
         public override string GenerateSelectSql()
         {
-            if (filterParser.Filter != null && filterParser.Filter.Trim() != "")
+            // Aggregates, with their grouping, are only written by Query's select builder.
+            if (Funcs.Count > 0)
+            {
+                commandText = base.GenerateSelectSql();
+            }
+            else if (filterParser.Filter != null && filterParser.Filter.Trim() != "")
             {
                 commandText = SelectFilterBuild();
             }
