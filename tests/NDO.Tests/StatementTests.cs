@@ -74,6 +74,14 @@ namespace NDO.Tests
 			db.Commit();
 			db.Close();
 			Assert.Equal(4L, Convert.ToInt64(NDOManager.Instance.CreateStatement("SELECT COUNT(*) FROM Person").GetScalar()));
+
+			// With AutoClose the statement's own transaction is committed as the connection closes.
+			db.AutoClose = true;
+			stmt = db.CreateStatement("DELETE FROM Person WHERE id = 4");
+			stmt.AutoTrans = true;
+			stmt.Update();
+			Assert.Null(db.Transaction);
+			Assert.Equal(3L, Convert.ToInt64(NDOManager.Instance.CreateStatement("SELECT COUNT(*) FROM Person").GetScalar()));
 		}
 
 		[Fact]

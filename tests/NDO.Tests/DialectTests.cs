@@ -1,0 +1,174 @@
+using System;
+using System.Data;
+using System.Data.Odbc;
+using System.Data.OleDb;
+using System.Data.OracleClient;
+using System.Data.SqlClient;
+using NDO.Driver;
+using Xunit;
+
+namespace NDO.Tests
+{
+	public class DialectTests
+	{
+		private class OwnerProbe : OracleOledbDriver
+		{
+			public string[] Filter()
+			{
+				string[] filter = new string[4];
+				PrepareFilter(filter);
+				return filter;
+			}
+		}
+
+		private class ProcedureNameProbe : SqlOledbDriver
+		{
+			public string Check(string name)
+			{
+				DataTable table = new DataTable();
+				table.Columns.Add("PROCEDURE_NAME");
+				DataRow row = table.Rows.Add(name);
+				return IsCheckPass(row) ? (string)row["PROCEDURE_NAME"] : null;
+			}
+		}
+
+		[Theory]
+		[InlineData(typeof(SqlClientDriver), typeof(SqlParameter), "@id", "@id", "@id", "[id]")]
+		[InlineData(typeof(OracleClientDriver), typeof(OracleParameter), ":id", ":id", ":id", "\"id\"")]
+		[InlineData(typeof(OracleOledbDriver), typeof(OleDbParameter), ":id", ":id", "?", "\"id\"")]
+		[InlineData(typeof(SqlOledbDriver), typeof(OleDbParameter), "id", "?", "?", "[id]")]
+		[InlineData(typeof(JetDriver), typeof(OleDbParameter), "@id", "@id", "?", "[id]")]
+		[InlineData(typeof(OledbDriver), typeof(OleDbParameter), "id", "?", "?", null)]
+		[InlineData(typeof(OdbcDriver), typeof(OdbcParameter), "id", "?", "?", null)]
+		[InlineData(typeof(MySqlDriver), null, "@id", "@id", "@id", "`id`")]
+		public void DriversNameTheirParameters(Type driverType, Type parameterType, string inParameter, string inSql, string named, string quoted)
+		{
+			DBDriver driver = (DBDriver)Activator.CreateInstance(driverType);
+			Assert.Equal(inParameter, driver.FormatParameter("id"));
+			Assert.Equal(inSql, driver.FormatParameterForSql("id"));
+			Assert.Equal(named, driver.GetNamedParameter("id"));
+			if (quoted != null)
+			{
+				Assert.Equal(quoted, driver.Quote("id"));
+			}
+			if (parameterType == typeof(OleDbParameter))
+			{
+				// Mono's System.Data.OleDb creates no objects.
+				return;
+			}
+
+			IDbDataParameter p = driver.CreateParameter("id", 5);
+			if (parameterType != null)
+			{
+				Assert.IsType(parameterType, p);
+			}
+			Assert.Equal(inParameter, p.ParameterName);
+			Assert.Equal(5, p.Value);
+			p = driver.CreateParameter("id", DbType.Int64, 8, ParameterDirection.Output);
+			Assert.Equal(new object[] { DbType.Int64, 8, ParameterDirection.Output }, new object[] { p.DbType, p.Size, p.Direction });
+			driver.SetParameterValue(p, null);
+			Assert.Equal(DBNull.Value, p.Value);
+			Assert.Equal(named, p.ParameterName);
+
+			IDbCommand cmd = driver.CreateCommand();
+			cmd.Parameters.Add(driver.CreateParameter("id", 1));
+			Assert.Same(cmd.Parameters[0], driver.GetParameter(cmd, "id"));
+			Assert.Null(driver.GetParameter(cmd, "other"));
+		}
+
+		[Fact]
+		public void DialectsWritePagingAndIdentitySql()
+		{
+			Dialect sql = new MsSql2000Dialect();
+			Assert.Equal("SELECT TOP 10 * FROM t ORDER BY id ASC", sql.GenerateSqlForPageByTableName("t", 0, 10, "id", "ASC"));
+			Assert.Equal("SELECT TOP 10 *  FROM t WHERE id > (SELECT MAX(id) FROM ( SELECT TOP 20 id FROM t ORDER BY id ASC) AS TMP) ORDER BY id ASC", sql.GenerateSqlForPageByTableName("t", 2, 10, "id", "ASC"));
+			Assert.Equal("SELECT TOP 5 * FROM ( SELECT a FROM t ) AS TMP ORDER BY id DESC", sql.GenerateSqlForPageBySql("SELECT a FROM t", 0, 5, "id", "DESC"));
+			Assert.Contains("SELECT TOP 5 TMP2.id FROM ( SELECT a FROM t ) AS TMP2", sql.GenerateSqlForPageBySql("SELECT a FROM t", 1, 5, "id", "ASC"));
+			Assert.True(sql.SupportsIdentitySelectInInsert);
+			Assert.Equal("select CAST( SCOPE_IDENTITY() AS BIGINT)", sql.IdentitySelectString);
+
+			Dialect access = new MsAccessDialect();
+			Assert.Equal("SELECT TOP 10 * FROM t ORDER BY id ASC", access.GenerateSqlForPageByTableName("t", 0, 10, "id", "ASC"));
+			Assert.Contains("SELECT TOP 10 id FROM t ORDER BY id ASC", access.GenerateSqlForPageByTableName("t", 1, 10, "id", "ASC"));
+			Assert.False(access.SupportsIdentitySelectInInsert);
+			Assert.Equal("select @@identity", access.IdentitySelectString);
+
+			Dialect oracle = new OracleDialect();
+			Assert.Equal("SELECT  * FROM t t WHERE ROWNUM <= 10 ORDER BY id ASC", oracle.GenerateSqlForPageByTableName("t", 0, 10, "id", "ASC"));
+			Assert.Equal("SELECT *  FROM ( SELECT ROWNUM r ,t1.* FROM t t1 WHERE ROWNUM <= 30 ORDER BY id ASC) t2 WHERE t2.r > 20", oracle.GenerateSqlForPageByTableName("t", 2, 10, "id", "ASC"));
+			Assert.Equal(oracle.GenerateSqlForPageByTableName("(SELECT a FROM t)", 1, 10, "id", "ASC"), oracle.GenerateSqlForPageBySql("(SELECT a FROM t)", 1, 10, "id", "ASC"));
+			Assert.Throws<Exception>(() => oracle.IdentitySelectString);
+
+			Dialect mysql = new MySqlDialect();
+			Assert.Equal("SELECT *  FROM t ORDER BY id ASC LIMIT 0, 10", mysql.GenerateSqlForPageByTableName("t", 0, 10, "id", "ASC"));
+			Assert.Equal("SELECT *  FROM ( SELECT a FROM t ) AS TMP ORDER BY id DESC LIMIT 20, 10", mysql.GenerateSqlForPageBySql("SELECT a FROM t", 2, 10, "id", "DESC"));
+			Assert.Throws<NotSupportedException>(() => new BaseDialect().GenerateSqlForPageBySql("x", 0, 1, "id", "ASC"));
+		}
+
+		private class BaseDialect : Dialect
+		{
+		}
+
+		[Fact]
+		public void NamesWithQuoteCharactersAreDoubled()
+		{
+			Dialect sql = new MsSql2000Dialect();
+			Assert.Equal("[a]]b]", sql.Quote("a]b"));
+			Assert.Equal("[a[[b]", sql.Quote("a[b"));
+			Assert.Equal("[x]", sql.Quote("[x]"));
+			Assert.Equal("a]b", sql.UnQuote("[a]]b]"));
+			Assert.Equal("plain", sql.UnQuote("plain"));
+			Assert.True(sql.IsQuoted("[x]"));
+			Assert.False(sql.IsQuoted("x]"));
+			Assert.Equal("`a``b`", new MySqlDialect().Quote("a`b"));
+			Assert.Equal("\"a\"\"b\"", new OracleDialect().Quote("a\"b"));
+			Assert.Equal("a\"b", new OracleDialect().UnQuote("\"a\"\"b\""));
+		}
+
+		[Theory]
+		[InlineData("varchar", 0, 0, DbType.AnsiString, 0)]
+		[InlineData("money", 0, 0, DbType.Currency, 0)]
+		[InlineData("xml", 0, 0, DbType.String, 0)]
+		public void SqlServerTypesMapToDbTypes(string type, int precision, int scale, DbType expected, int length)
+		{
+			BaseColumnSchema col = new BaseColumnSchema { ColumnType = type.ToUpper(), Precision = precision, Scale = scale };
+			new MsSql2000Dialect().CheckColumn(col);
+			Assert.Equal(expected, col.DbType);
+			Assert.Equal(length, col.Length);
+		}
+
+		[Theory]
+		[InlineData("NUMBER", 1, 0, DbType.Boolean, 1)]
+		[InlineData("NUMBER", 3, 0, DbType.Byte, 3)]
+		[InlineData("NUMBER", 5, 0, DbType.Int16, 5)]
+		[InlineData("NUMBER", 10, 0, DbType.Int32, 10)]
+		[InlineData("NUMBER", 20, 0, DbType.Int64, 20)]
+		[InlineData("NUMBER", 19, 1, DbType.Currency, 19)]
+		[InlineData("NUMBER", 19, 0, DbType.Single, 19)]
+		[InlineData("NUMBER", 8, 2, DbType.Decimal, 8)]
+		[InlineData("CHAR", 0, 0, DbType.AnsiStringFixedLength, 0)]
+		[InlineData("DATE", 0, 0, DbType.DateTime, 0)]
+		[InlineData("BLOB", 0, 0, DbType.Binary, 0)]
+		[InlineData("VARCHAR2", 0, 0, DbType.String, 0)]
+		public void OracleTypesMapToDbTypes(string type, int precision, int scale, DbType expected, int length)
+		{
+			BaseColumnSchema col = new BaseColumnSchema { ColumnType = type, Precision = precision, Scale = scale };
+			new OracleDialect().CheckColumn(col);
+			Assert.Equal(expected, col.DbType);
+			Assert.Equal(length, col.Length);
+		}
+
+		[Fact]
+		public void OleDbDriversFilterTheirCatalogue()
+		{
+			OwnerProbe oracle = new OwnerProbe();
+			oracle.ConnectionString = "Provider=MSDAORA;Data Source=orcl;User ID=scott;Password=tiger";
+			Assert.Equal("SCOTT", oracle.Filter()[1]);
+
+			ProcedureNameProbe sql = new ProcedureNameProbe();
+			Assert.Null(sql.Check("dt_helper;1"));
+			Assert.Null(sql.Check("GetUser;0"));
+			Assert.Equal("GetUser", sql.Check("GetUser;1"));
+		}
+	}
+}
