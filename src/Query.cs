@@ -1322,16 +1322,13 @@ namespace NDO
 			return dt;
         }
 
-        /// <summary>
-        /// Here the SQL text is passed straight to the statement, without the PrepareParameter step
-        /// the other readers use.
-        /// </summary>
         public DataSet GetDataSet()
         {
 			DataSet ds = null;
             try 
 			{
-				ds = stmt.GetDataSet(GenerateSelectSql());
+				PrepareSelectSql();
+				ds = stmt.GetDataSet();
             }
             catch(Exception e)
             {

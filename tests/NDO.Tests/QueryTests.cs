@@ -37,6 +37,7 @@ namespace NDO.Tests
 			DataRow row = q.Select("name").Where("id", 2)._(new Query("Person", db).Count("id")).GetDataRow();
 			Assert.Equal(5L, Convert.ToInt64(row[1]));
 			Assert.Equal(3, new Query("Person", db).Distinct.Select("dept_id").GetDataSet().Tables[0].Rows.Count);
+			Assert.Equal(2, new Query("Person", db).Where("dept_id", 1).GetDataSet().Tables[0].Rows.Count);
 			Assert.Equal(2L, new Query("Person", db).Where("dept_id", 1).Count());
 			using (IDataReader reader = new Query("PersonView", db).Where("age", Op.GreaterOrEquals, 40).GetReader())
 			{
