@@ -53,11 +53,6 @@ namespace NDO
 			set { tableName = value; }
 		}
 
-		public string ColumnName
-		{
-			get { return columnName; }
-		}
-
 		public string ColumnAlias
 		{
 			get { return columnAlias; }

@@ -7,13 +7,11 @@ namespace NDO
 	public class UpdateSet : ICriteriaBase
 	{
 		private Query query;
-		private string tableName;
 		private string columnName;
 		private object paramValue;
 
 		public UpdateSet(string tableName, string columnName, object value)
 		{
-			this.tableName = tableName;
 			this.columnName = columnName;
 			this.paramValue = value;
 		}
@@ -22,11 +20,6 @@ namespace NDO
 		{
 			get { return query; }
 			set { query = value; }
-		}
-
-		public string TableName
-		{
-			get { return tableName; }
 		}
 
 		public object ParamValue
