@@ -126,34 +126,25 @@ namespace NDO.Tests
 		}
 
 		[Theory]
-		[InlineData("varchar", 0, 0, DbType.AnsiString, 0)]
-		[InlineData("money", 0, 0, DbType.Currency, 0)]
-		[InlineData("xml", 0, 0, DbType.String, 0)]
-		public void SqlServerTypesMapToDbTypes(string type, int precision, int scale, DbType expected, int length)
-		{
-			BaseColumnSchema col = new BaseColumnSchema { ColumnType = type.ToUpper(), Precision = precision, Scale = scale };
-			new MsSql2000Dialect().CheckColumn(col);
-			Assert.Equal(expected, col.DbType);
-			Assert.Equal(length, col.Length);
-		}
-
-		[Theory]
-		[InlineData("NUMBER", 1, 0, DbType.Boolean, 1)]
-		[InlineData("NUMBER", 3, 0, DbType.Byte, 3)]
-		[InlineData("NUMBER", 5, 0, DbType.Int16, 5)]
-		[InlineData("NUMBER", 10, 0, DbType.Int32, 10)]
-		[InlineData("NUMBER", 20, 0, DbType.Int64, 20)]
-		[InlineData("NUMBER", 19, 1, DbType.Currency, 19)]
-		[InlineData("NUMBER", 19, 0, DbType.Single, 19)]
-		[InlineData("NUMBER", 8, 2, DbType.Decimal, 8)]
-		[InlineData("CHAR", 0, 0, DbType.AnsiStringFixedLength, 0)]
-		[InlineData("DATE", 0, 0, DbType.DateTime, 0)]
-		[InlineData("BLOB", 0, 0, DbType.Binary, 0)]
-		[InlineData("VARCHAR2", 0, 0, DbType.String, 0)]
-		public void OracleTypesMapToDbTypes(string type, int precision, int scale, DbType expected, int length)
+		[InlineData(typeof(MsSql2000Dialect), "VARCHAR", 0, 0, DbType.AnsiString, 0)]
+		[InlineData(typeof(MsSql2000Dialect), "MONEY", 0, 0, DbType.Currency, 0)]
+		[InlineData(typeof(MsSql2000Dialect), "XML", 0, 0, DbType.String, 0)]
+		[InlineData(typeof(OracleDialect), "NUMBER", 1, 0, DbType.Boolean, 1)]
+		[InlineData(typeof(OracleDialect), "NUMBER", 3, 0, DbType.Byte, 3)]
+		[InlineData(typeof(OracleDialect), "NUMBER", 5, 0, DbType.Int16, 5)]
+		[InlineData(typeof(OracleDialect), "NUMBER", 10, 0, DbType.Int32, 10)]
+		[InlineData(typeof(OracleDialect), "NUMBER", 20, 0, DbType.Int64, 20)]
+		[InlineData(typeof(OracleDialect), "NUMBER", 19, 1, DbType.Currency, 19)]
+		[InlineData(typeof(OracleDialect), "NUMBER", 19, 0, DbType.Single, 19)]
+		[InlineData(typeof(OracleDialect), "NUMBER", 8, 2, DbType.Decimal, 8)]
+		[InlineData(typeof(OracleDialect), "CHAR", 0, 0, DbType.AnsiStringFixedLength, 0)]
+		[InlineData(typeof(OracleDialect), "DATE", 0, 0, DbType.DateTime, 0)]
+		[InlineData(typeof(OracleDialect), "BLOB", 0, 0, DbType.Binary, 0)]
+		[InlineData(typeof(OracleDialect), "VARCHAR2", 0, 0, DbType.String, 0)]
+		public void ColumnTypesMapToDbTypes(Type dialect, string type, int precision, int scale, DbType expected, int length)
 		{
 			BaseColumnSchema col = new BaseColumnSchema { ColumnType = type, Precision = precision, Scale = scale };
-			new OracleDialect().CheckColumn(col);
+			((Dialect)Activator.CreateInstance(dialect)).CheckColumn(col);
 			Assert.Equal(expected, col.DbType);
 			Assert.Equal(length, col.Length);
 		}
