@@ -116,16 +116,12 @@ namespace NDO
 		}
 
 		/// <summary>
-		/// A transaction still open here is committed first, so a statement run with AutoTrans
-		/// and AutoClose keeps its work. Call Rollback before Close to drop it.
+		/// An open transaction and its connection are left alone, so the statements that follow
+		/// join it; Commit or Rollback ends it and then closes the connection when AutoClose is on.
 		/// </summary>
 		public void Close()
 		{
-			if (transaction != null)
-			{
-				Commit();
-			}
-			if (connection != null)
+			if (transaction == null && connection != null)
 			{
 				connection.Close();
 			}
@@ -152,6 +148,10 @@ namespace NDO
 				IDbTransaction t = transaction;
 				transaction = null;
 				t.Commit();
+				if (autoClose)
+				{
+					Close();
+				}
 			}
 		}
 
@@ -162,6 +162,10 @@ namespace NDO
 				IDbTransaction t = transaction;
 				transaction = null;
 				t.Rollback();
+				if (autoClose)
+				{
+					Close();
+				}
 			}
 		}
 

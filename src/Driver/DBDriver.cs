@@ -1153,8 +1153,8 @@ namespace NDO.Driver
 
 		#region Singleton
 		/// <summary>
-		/// These prototypes are static, so they are shared by all reflection drivers. The first
-		/// driver's connection string stays on the cached connection, and every clone copies it.
+		/// These prototypes are static, so they are shared by all reflection drivers. Each clone of
+		/// the connection takes the connection string of the driver that makes it.
 		/// </summary>
 		private static IDbConnection conn;
 		private static IDbCommand cmd;
@@ -1207,7 +1207,9 @@ namespace NDO.Driver
 			}
 			// New objects are produced by cloning the prototype, so the provider types must
 			// implement ICloneable, or the "as" yields null.
-			return (ReflectionBaseDriver.conn as ICloneable).Clone() as IDbConnection;
+			IDbConnection connection = (ReflectionBaseDriver.conn as ICloneable).Clone() as IDbConnection;
+			connection.ConnectionString = ConnectionString;
+			return connection;
 		}
 
 		public override IDbCommand CreateCommand()

@@ -267,6 +267,8 @@ namespace NDO.Impl
 		protected virtual void PrepareCommand()
 		{
 			ArgumentValidation.CheckForEmptyString(cmd.CommandText, "CommandText");
+			// A reader's run may leave its parameters on the command; each run starts with its own.
+			cmd.Parameters.Clear();
 			if (this.cmd.Connection == null)
 			{
 				cmd.Connection = conn;   //如果为设置Connection属性，则设为pool中的conn
@@ -504,8 +506,8 @@ namespace NDO.Impl
 					return null;
 				}
 				// With AutoClose the connection is closed when the reader is closed, since it
-				// cannot be closed here while the caller still reads.
-				if (Db.AutoClose) //如果是关闭连接
+				// cannot be closed here while the caller still reads; an open transaction keeps it.
+				if (Db.AutoClose && Db.Transaction == null) //如果是关闭连接
 				{
 					returnReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);  //每次都要让ExecuteReader独享资源
 				}
@@ -525,8 +527,9 @@ namespace NDO.Impl
 			}
 			finally
 			{
-				// For the OleDb driver the command's parameters are left attached after returning
-				// the reader; the statement's own collection is still cleared.
+				// For the OleDb driver the command's parameters are left attached while the reader
+				// is open, and the next run's PrepareCommand clears them; the statement's own
+				// collection is cleared now.
 				if (!(Db.Driver is OledbDriver))
 				{
 					this.cmd.Parameters.Clear();
@@ -1184,43 +1187,42 @@ namespace NDO.Impl
 		public IList ForList(System.Type entityType)
 		{
 			IDataReader reader = GetReader();
-			// The AutoClose flag is passed along so the reader, and with it the connection, can be
-			// closed after mapping.
-			return DataHelper.PopulateObjectSet(entityType, ref reader, Db.AutoClose);
+			// The reader is closed after mapping; the connection goes with it only under AutoClose.
+			return DataHelper.PopulateObjectSet(entityType, ref reader, true);
 		}
 		public IList ForList(System.Type entityType, string commandText)
 		{
 			CommandText = commandText;
 			IDataReader reader = GetReader();
-			return DataHelper.PopulateObjectSet(entityType, ref reader, Db.AutoClose);
+			return DataHelper.PopulateObjectSet(entityType, ref reader, true);
 		}
 		public IList ForList(System.Type entityType, NDOParameter[] parameters)
 		{
 			IDataReader reader = GetReaderByParams(parameters);
-			return DataHelper.PopulateObjectSet(entityType, ref reader, Db.AutoClose);
+			return DataHelper.PopulateObjectSet(entityType, ref reader, true);
 		}
 		public IList ForList(System.Type entityType, string commandText, NDOParameter[] parameters)
 		{
 			CommandText = commandText;
 			IDataReader reader = GetReaderByParams(parameters);
-			return DataHelper.PopulateObjectSet(entityType, ref reader, Db.AutoClose);
+			return DataHelper.PopulateObjectSet(entityType, ref reader, true);
 		}
 		public IList ForList(System.Type entityType, IDictionary parameters)
 		{
 			IDataReader reader = GetReaderByParams(parameters);
-			return DataHelper.PopulateObjectSet(entityType, ref reader, Db.AutoClose);
+			return DataHelper.PopulateObjectSet(entityType, ref reader, true);
 		}
 		public IList ForList(System.Type entityType, string commandText, IDictionary parameters)
 		{
 			CommandText = commandText;
 			IDataReader reader = GetReaderByParams(parameters);
-			return DataHelper.PopulateObjectSet(entityType, ref reader, Db.AutoClose);
+			return DataHelper.PopulateObjectSet(entityType, ref reader, true);
 		}
 		public IList ForList(System.Type entityType, int startRecord, int length)
 		{
 			IDataReader reader = GetReader();
 			IList list = new ArrayList();
-			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, true);
 			return list;
 		}
 		public IList ForList(System.Type entityType, string commandText, int startRecord, int length)
@@ -1232,7 +1234,7 @@ namespace NDO.Impl
 		{
 			IDataReader reader = GetReaderByParams(parameters);
 			IList list = new ArrayList();
-			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, true);
 			return list;
 		}
 		public IList ForList(System.Type entityType, string commandText, NDOParameter[] parameters, int startRecord, int length)
@@ -1240,14 +1242,14 @@ namespace NDO.Impl
 			CommandText = commandText;
 			IDataReader reader = GetReaderByParams(parameters);
 			IList list = new ArrayList();
-			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, true);
 			return list;
 		}
 		public IList ForList(System.Type entityType, IDictionary parameters, int startRecord, int length)
 		{
 			IDataReader reader = GetReaderByParams(parameters);
 			IList list = new ArrayList();
-			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, true);
 			return list;
 		}
 		public IList ForList(System.Type entityType, string commandText, IDictionary parameters, int startRecord, int length)
@@ -1255,7 +1257,7 @@ namespace NDO.Impl
 			CommandText = commandText;
 			IDataReader reader = GetReaderByParams(parameters);
 			IList list = new ArrayList();
-			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, true);
 			return list;
 		}
 		public void FillList(IList list, System.Type entityType)
@@ -1263,7 +1265,7 @@ namespace NDO.Impl
 			ArgumentValidation.CheckForNullReference(list, "list");
 			ArgumentValidation.CheckForNullReference(entityType, "entityType");
 			IDataReader reader = GetReader();
-			DataHelper.FillObjectSet(list, entityType, ref reader, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, true);
 		}
 		public void FillList(IList list, System.Type entityType, string commandText)
 		{
@@ -1275,7 +1277,7 @@ namespace NDO.Impl
 			ArgumentValidation.CheckForNullReference(list, "list");
 			ArgumentValidation.CheckForNullReference(entityType, "entityType");
 			IDataReader reader = GetReaderByParams(parameters);
-			DataHelper.FillObjectSet(list, entityType, ref reader, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, true);
 		}
 		public void FillList(IList list, System.Type entityType, string commandText, NDOParameter[] parameters)
 		{
@@ -1287,7 +1289,7 @@ namespace NDO.Impl
 			ArgumentValidation.CheckForNullReference(list, "list");
 			ArgumentValidation.CheckForNullReference(entityType, "entityType");
 			IDataReader reader = GetReaderByParams(parameters);
-			DataHelper.FillObjectSet(list, entityType, ref reader, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, true);
 		}
 		public void FillList(IList list, System.Type entityType, string commandText, IDictionary parameters)
 		{
@@ -1297,35 +1299,35 @@ namespace NDO.Impl
 		public void FillList(IList list, System.Type entityType, int startRecord, int length)
 		{
 			IDataReader reader = GetReader();
-			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, true);
 		}
 		public void FillList(IList list, System.Type entityType, string commandText, int startRecord, int length)
 		{
 			CommandText = commandText;
 			IDataReader reader = GetReader();
-			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, true);
 		}
 		public void FillList(IList list, System.Type entityType, NDOParameter[] parameters, int startRecord, int length)
 		{
 			IDataReader reader = GetReaderByParams(parameters);
-			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, true);
 		}
 		public void FillList(IList list, System.Type entityType, string commandText, NDOParameter[] parameters, int startRecord, int length)
 		{
 			CommandText = commandText;
 			IDataReader reader = GetReaderByParams(parameters);
-			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, true);
 		}
 		public void FillList(IList list, System.Type entityType, IDictionary parameters, int startRecord, int length)
 		{
 			IDataReader reader = GetReaderByParams(parameters);
-			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, true);
 		}
 		public void FillList(IList list, System.Type entityType, string commandText, IDictionary parameters, int startRecord, int length)
 		{
 			CommandText = commandText;
 			IDataReader reader = GetReaderByParams(parameters);
-			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, Db.AutoClose);
+			DataHelper.FillObjectSet(list, entityType, ref reader, startRecord, length, true);
 		}
 
 		public object ForEntity(System.Type entityType)
@@ -1333,35 +1335,35 @@ namespace NDO.Impl
 			ArgumentValidation.CheckForNullReference(entityType, "entityType");
 			// The reader from GetReader is passed straight in, so the mapping call handles reading
 			// and closing it.
-			return DataHelper.PopulateObjectByManaged(GetReader(), entityType, true, Db.AutoClose);
+			return DataHelper.PopulateObjectByManaged(GetReader(), entityType, true, true);
 		}
 		public object ForEntity(System.Type entityType, string commandText)
 		{
 			ArgumentValidation.CheckForNullReference(entityType, "entityType");
 			CommandText = commandText;
-			return DataHelper.PopulateObjectByManaged(GetReader(), entityType, true, Db.AutoClose);
+			return DataHelper.PopulateObjectByManaged(GetReader(), entityType, true, true);
 		}
 		public object ForEntity(System.Type entityType, NDOParameter[] parameters)
 		{
 			ArgumentValidation.CheckForNullReference(entityType, "entityType");
-			return DataHelper.PopulateObjectByManaged(GetReaderByParams(parameters), entityType, true, Db.AutoClose);
+			return DataHelper.PopulateObjectByManaged(GetReaderByParams(parameters), entityType, true, true);
 		}
 		public object ForEntity(System.Type entityType, string commandText, NDOParameter[] parameters)
 		{
 			CommandText = commandText;
 			ArgumentValidation.CheckForNullReference(entityType, "entityType");
-			return DataHelper.PopulateObjectByManaged(GetReaderByParams(parameters), entityType, true, Db.AutoClose);
+			return DataHelper.PopulateObjectByManaged(GetReaderByParams(parameters), entityType, true, true);
 		}
 		public object ForEntity(System.Type entityType, IDictionary parameters)
 		{
 			ArgumentValidation.CheckForNullReference(entityType, "entityType");
-			return DataHelper.PopulateObjectByManaged(GetReaderByParams(parameters), entityType, true, Db.AutoClose);
+			return DataHelper.PopulateObjectByManaged(GetReaderByParams(parameters), entityType, true, true);
 		}
 		public object ForEntity(System.Type entityType, string commandText, IDictionary parameters)
 		{
 			CommandText = commandText;
 			ArgumentValidation.CheckForNullReference(entityType, "entityType");
-			return DataHelper.PopulateObjectByManaged(GetReaderByParams(parameters), entityType, true, Db.AutoClose);
+			return DataHelper.PopulateObjectByManaged(GetReaderByParams(parameters), entityType, true, true);
 		}
 		#endregion
 		#region IDisposable 成员

@@ -169,13 +169,13 @@ namespace NDO.Impl
 
             if (ps[0] is NDOParameter)
             {
-                ConvertNDOParameters((NDOParameter[])(ps as NDOParameter[]));
+                ConvertNDOParameters((NDOParameter[])new ArrayList(ps).ToArray(typeof(NDOParameter)));
                 PrepareCommand();
                 return;
             }
 
             ArgumentValidation.CheckForEmptyString(cmd.CommandText, "CommandText");
-            
+            cmd.Parameters.Clear();
             cmd.Connection = conn;
             cmd.CommandTimeout = Db.CommandTimeout;
 
@@ -212,7 +212,7 @@ namespace NDO.Impl
 
             if (ps[0] is NDOParameter)
             {
-                ConvertNDOParameters((NDOParameter[])(ps as NDOParameter[]));
+                ConvertNDOParameters((NDOParameter[])new ArrayList(ps).ToArray(typeof(NDOParameter)));
                 return PrepareAdapter();
             }
 
@@ -274,7 +274,7 @@ namespace NDO.Impl
             ArgumentValidation.CheckForEmptyString(parameterName, "parameterName");
             ArgumentValidation.CheckForEmptyString(CommandText, "CommandText");
 
-            parameters.Add(parameterName, value);
+            parameters[parameterName] = value;
 
             return this;
         }
@@ -285,7 +285,7 @@ namespace NDO.Impl
             ArgumentValidation.CheckForEmptyString(parameter.ParameterName, "parameterName");
             ArgumentValidation.CheckForEmptyString(CommandText, "CommandText");
 
-            parameters.Add(parameter.ParameterName, parameter);
+            parameters[parameter.ParameterName] = parameter;
 
             return this;
         }
@@ -300,7 +300,7 @@ namespace NDO.Impl
             ArgumentValidation.CheckForEmptyString(CommandText, "CommandText");
 
             // Add the parameter to the Parameters collection
-            Parameters.Add(parameterName, new NDOParameter(parameterName, dbType, size, ParameterDirection.Output));
+            Parameters[parameterName] = new NDOParameter(parameterName, dbType, size, ParameterDirection.Output);
 
             return this;
         }
@@ -527,8 +527,9 @@ namespace NDO.Impl
                     return null;
 
                 // With AutoClose, the reader owns the connection and closes it when the reader is
-                // closed. For that reason Db.Close is not called on this path.
-                if (Db.AutoClose)
+                // closed. For that reason Db.Close is not called on this path. An open
+                // transaction keeps the connection.
+                if (Db.AutoClose && Db.Transaction == null)
                     dr = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                 else
                     dr = cmd.ExecuteReader();
@@ -542,10 +543,8 @@ namespace NDO.Impl
 
                 throw ex;
             }
-            finally
-            {
-                cmd.Parameters.Clear();
-            }
+            // The parameters stay on the command while the reader is open, since the provider
+            // writes the output values into them when it closes; the next run clears them.
             return dr;
 
         }
@@ -853,15 +852,14 @@ namespace NDO.Impl
         #region IList
 
         /// <summary>
-        /// The reader is handed to FillObjectSet together with the AutoClose flag, so closing it
-        /// and its connection is left to that call.
+        /// FillObjectSet closes the reader it reads; the connection goes with it only under AutoClose.
         /// </summary>
         public IList ForList(Type entityType, params object[] ps)
         {
             IDataReader rs = GetReader(ps);
             IList list = new ArrayList();
 
-            DataHelper.FillObjectSet(list, entityType, ref rs , Db.AutoClose);
+            DataHelper.FillObjectSet(list, entityType, ref rs , true);
              
             return list;
         }
@@ -872,7 +870,7 @@ namespace NDO.Impl
             IDataReader rs = GetReader(ps);
             IList list = new ArrayList();
 
-            DataHelper.FillObjectSet(list, entityType, ref rs, Db.AutoClose);
+            DataHelper.FillObjectSet(list, entityType, ref rs, true);
             return list;
         }
 
@@ -880,7 +878,7 @@ namespace NDO.Impl
         {
             IDataReader rs = GetReader(ps);
             IList list = new ArrayList();
-            DataHelper.FillObjectSet(list, entityType, ref rs, startRecord, length, Db.AutoClose);
+            DataHelper.FillObjectSet(list, entityType, ref rs, startRecord, length, true);
             return list;
         }
 
@@ -889,14 +887,14 @@ namespace NDO.Impl
             CommandText = commandText;
             IDataReader rs = GetReader(ps);
             IList list = new ArrayList();
-            DataHelper.FillObjectSet(list, entityType, ref rs, startRecord, length, Db.AutoClose);
+            DataHelper.FillObjectSet(list, entityType, ref rs, startRecord, length, true);
             return list;
         }
 
         public void FillList(IList list, Type entityType, params object[] ps)
         {
             IDataReader rs = GetReader(ps);
-            DataHelper.FillObjectSet(list, entityType, ref rs, Db.AutoClose);
+            DataHelper.FillObjectSet(list, entityType, ref rs, true);
         }
 
         public void FillList(IList list, Type entityType, string commandText, params object[] ps)
@@ -904,14 +902,14 @@ namespace NDO.Impl
 
             CommandText = commandText;
             IDataReader rs = GetReader(ps);
-            DataHelper.FillObjectSet(list, entityType, ref rs, Db.AutoClose);
+            DataHelper.FillObjectSet(list, entityType, ref rs, true);
         }
 
         public void FillList(IList list, Type entityType, int startRecord, int length, params object[] ps)
         {
 
             IDataReader rs = GetReader(ps);
-            DataHelper.FillObjectSet(list, entityType, ref rs, startRecord, length, Db.AutoClose);
+            DataHelper.FillObjectSet(list, entityType, ref rs, startRecord, length, true);
 
         }
 
@@ -919,7 +917,7 @@ namespace NDO.Impl
         {
             CommandText = commandText;
             IDataReader rs = GetReader(ps);
-            DataHelper.FillObjectSet(list, entityType, ref rs, startRecord, length, Db.AutoClose);
+            DataHelper.FillObjectSet(list, entityType, ref rs, startRecord, length, true);
         }
 
         #endregion
@@ -931,7 +929,7 @@ namespace NDO.Impl
             // The entity type is checked before anything is executed.
             ArgumentValidation.CheckForNullReference(entityType, "entityType");
 
-            return DataHelper.PopulateObjectByManaged(GetReader(ps), entityType ,true, Db.AutoClose);
+            return DataHelper.PopulateObjectByManaged(GetReader(ps), entityType ,true, true);
         }
         public object ForEntity(Type entityType, string commandText, params object[] ps)
         {
@@ -939,7 +937,7 @@ namespace NDO.Impl
             ArgumentValidation.CheckForNullReference(entityType, "entityType");
             CommandText = commandText;
 
-            return DataHelper.PopulateObjectByManaged(GetReader(ps),entityType,true, Db.AutoClose);
+            return DataHelper.PopulateObjectByManaged(GetReader(ps),entityType,true, true);
         }
         #endregion
 

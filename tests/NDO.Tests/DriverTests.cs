@@ -46,6 +46,16 @@ namespace NDO.Tests
 		}
 
 		[Fact]
+		public void EachDriverConnectsToItsOwnDatabase()
+		{
+			TestDb.Reset();
+			DBDriver other = DBDriver.GetInstance("mysql", TestDb.ConnectionString.Replace("ndo_test", "information_schema"));
+			Assert.Equal("information_schema", NDOManager.GetInstance(other).CreateStatement("SELECT DATABASE()").GetScalar());
+			Assert.Equal("ndo_test", NDOManager.Instance.CreateStatement("SELECT DATABASE()").GetScalar());
+			Assert.False(other.DbSchema.TableList.Contains("Person"));
+		}
+
+		[Fact]
 		public void UnknownProviderTypeOrNoConnectionStringIsRefused()
 		{
 			Assert.Throws<NullReferenceException>(() => DBDriver.GetInstance("db2", TestDb.ConnectionString));

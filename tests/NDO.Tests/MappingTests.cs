@@ -73,6 +73,25 @@ namespace NDO.Tests
 		}
 
 		[Fact]
+		public void ProcedureRunsAgainAndReadsRowsBesideOutValues()
+		{
+			INDOManager db = TestDb.Reset();
+			IProcedure sp = new Procedure(db, "PersonsOlder").MakeInParam("minAge", 29).MakeOutParam("cnt", DbType.Int32, 4);
+			using (IDataReader reader = sp.GetReader())
+			{
+				Assert.True(reader.Read());
+				Assert.Equal("ann", reader["name"]);
+			}
+			Assert.Equal(3, sp.ForList(typeof(PersonRow)).Count);
+			sp.MakeInParam("minAge", 34).Update();
+			Assert.Equal(2, Convert.ToInt32(sp["cnt"]));
+
+			NDOParameter minAge = new NDOParameter("minAge", 39, DbType.Int32, 4, ParameterDirection.Input);
+			NDOParameter cnt = new NDOParameter("cnt", DbType.Int32, 4, ParameterDirection.Output);
+			Assert.Equal("cid", Assert.Single(new Procedure(db, "PersonsOlder").GetDataTable(minAge, cnt).Rows.Cast<DataRow>())["name"]);
+		}
+
+		[Fact]
 		public void ProcedureTakesPositionalValuesInDeclaredOrder()
 		{
 			INDOManager db = TestDb.Reset();

@@ -57,31 +57,46 @@ namespace NDO.Tests
 		}
 
 		[Fact]
-		public void AutoTransCommitsOrRollsBack()
+		public void TransactionOutlivesItsStatementsUntilCommitOrRollback()
 		{
-			TestDb.Reset();
-			INDOManager db = NDOManager.GetInstance(NDO.Driver.DBDriver.GetInstance("mysql", TestDb.ConnectionString));
-			db.AutoClose = false;
+			INDOManager db = TestDb.Reset();
+			db.BeginTransaction();
+			db.CreateStatement("DELETE FROM Person WHERE id = 5").Update();
+			Assert.Equal(4, db.CreateStatement("SELECT id FROM Person").ForList(typeof(PersonRow)).Count);
+			db.CreateStatement("DELETE FROM Person WHERE id = 4").Update();
+			Assert.True(db.IsOpen());
+			db.Rollback();
+			Assert.False(db.IsOpen());
+			Assert.Equal(5L, Convert.ToInt64(db.CreateStatement("SELECT COUNT(*) FROM Person").GetScalar()));
+
 			IStatement stmt = db.CreateStatement("DELETE FROM Person WHERE id = 5");
 			stmt.AutoTrans = true;
 			stmt.Update();
 			Assert.NotNull(db.Transaction);
-			db.Rollback();
-			Assert.Equal(5L, Convert.ToInt64(db.CreateStatement("SELECT COUNT(*) FROM Person").GetScalar()));
-
-			db.BeginTransaction();
-			db.CreateStatement("DELETE FROM Person WHERE id = 5").Update();
+			db.CreateStatement("DELETE FROM Person WHERE id = 4").Update();
 			db.Commit();
-			db.Close();
-			Assert.Equal(4L, Convert.ToInt64(NDOManager.Instance.CreateStatement("SELECT COUNT(*) FROM Person").GetScalar()));
-
-			// With AutoClose the statement's own transaction is committed as the connection closes.
-			db.AutoClose = true;
-			stmt = db.CreateStatement("DELETE FROM Person WHERE id = 4");
-			stmt.AutoTrans = true;
-			stmt.Update();
-			Assert.Null(db.Transaction);
+			Assert.False(db.IsOpen());
 			Assert.Equal(3L, Convert.ToInt64(NDOManager.Instance.CreateStatement("SELECT COUNT(*) FROM Person").GetScalar()));
+
+			db.AutoClose = false;
+			db.BeginTransaction();
+			db.CreateStatement("DELETE FROM Person WHERE id = 3").Update();
+			db.Dispose();
+			Assert.Equal(3L, Convert.ToInt64(NDOManager.Instance.CreateStatement("SELECT COUNT(*) FROM Person").GetScalar()));
+		}
+
+		[Fact]
+		public void ObjectsFromSqlCloseTheirReaderWithAutoCloseOff()
+		{
+			INDOManager db = TestDb.Reset();
+			db.AutoClose = false;
+			Assert.Equal(5, db.CreateStatement("SELECT id FROM Person").ForList(typeof(PersonRow)).Count);
+			Assert.NotNull(db.CreateStatement("SELECT id FROM Person WHERE id = 1").ForEntity(typeof(PersonRow)));
+			db.CreateStatement("SELECT id FROM Person").FillList(new ArrayList(), typeof(PersonRow));
+			Assert.Equal(2, new NDO.Impl.Procedure(db, "PersonsOlder").ForList(typeof(PersonRow), 34, null).Count);
+			Assert.Equal(5L, Convert.ToInt64(db.CreateStatement("SELECT COUNT(*) FROM Person").GetScalar()));
+			Assert.True(db.IsOpen());
+			db.Close();
 		}
 
 		[Fact]
