@@ -905,6 +905,11 @@ public class Condition
             {
                 name += "_OR";
             }
+            // Each criterion binds a value of its own, also on a column bound before.
+            if (query.Params.Contains(name))
+            {
+                name += "_" + query.Params.Count;
+            }
             switch (op)
             {
                 case ConditionOp.GreaterThan: sb.Append(" > "); break;
@@ -938,7 +943,11 @@ public class Condition
     }
     private void ParseOther(ref StringBuilder sb, object val, ConditionOp op)
     {
-        ParseCompareForOther(ref sb, val, op);
+        // Only a comparison writes a placeholder; arithmetic writes its value below.
+        if (op >= ConditionOp.Equals && op <= ConditionOp.NotLike)
+        {
+            ParseCompareForOther(ref sb, val, op);
+        }
         switch (op)
         {
             case ConditionOp.Add: sb.Append(" + ").Append(val.ToString()); break;

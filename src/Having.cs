@@ -15,9 +15,13 @@ namespace NDO
 		/// <returns></returns>
 		public new object Clone()
 		{
-			// Unlike Where.Clone, this clones the primary criterion. It hides Where.Clone rather
-			// than overriding it, so a call through a Where reference returns a plain Where.
-			return new Having( this.query , this.Criteria.Clone() as ICriteria );
+			// Unlike Where.Clone, this clones the primary criterion; the added ones are carried
+			// over as they are. It hides Where.Clone rather than overriding it, so a call through
+			// a Where reference returns a plain Where.
+			Having having = new Having( this.query , this.Criteria.Clone() as ICriteria );
+			foreach( ICriteria c in Criterias )
+				having.Criterias.Add( c );
+			return having;
 		}
 	}
 }

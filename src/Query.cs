@@ -37,6 +37,7 @@ namespace NDO
         internal Columns insertColumns = null;
         protected internal Values values = null;
         protected GroupBy groupBy = null;
+        protected internal Having having = null;
         #endregion
 
         #region 构造函数
@@ -820,6 +821,16 @@ namespace NDO
             return this;
 
         }
+
+        /// <summary>
+        /// The condition on the groups, written as HAVING after GROUP BY. Each call replaces the
+        /// previous one.
+        /// </summary>
+        public Query Having(ICriteria criteria)
+        {
+            having = new Having(this, criteria);
+            return this;
+        }
         #endregion
 
         #region 私有和内部函数
@@ -832,14 +843,20 @@ namespace NDO
         }
 
         /// <summary>
-        /// Resets everything a statement is built from, including the parameters. The table, alias,
-        /// driver and statement object are kept, so the same Query instance can build a new
-        /// statement on the same table.
+        /// Resets everything a statement is built from: where, condition, filter, order, group,
+        /// having, distinct, joins, columns, sets, values, the insert's source query and the
+        /// parameters. The table, alias, driver and statement object are kept, so the same Query
+        /// instance can build a new statement on the same table.
         /// </summary>
         public void Clear()
         {
             where = null;
+            conditon = null;
             orderBy = null;
+            groupBy = null;
+            having = null;
+            distinct = false;
+            select = null;
 
             parameters.Clear();
             filterParser.Filter = "";
@@ -856,8 +873,7 @@ namespace NDO
 
         /// <summary>
         /// All writes go through here. Clear runs in the finally block, so every builder state
-        /// (where, filter, joins, columns, sets, values, params) is reset whether the command
-        /// succeeds or throws. The query can then be reused for the next statement.
+        /// that Clear names is reset whether the command succeeds or throws. The query can then be reused for the next statement.
         /// </summary>
         private int Save(string sql)
         {
@@ -1055,7 +1071,13 @@ namespace NDO
                     }
                     else if (obj is Query)
                     {
-                        selectSql.Append(Cons.NewLineTab + "(" + ((Query)obj).GenerateSelectSql() + "),");
+                        Query subQuery = (Query)obj;
+                        selectSql.Append(Cons.NewLineTab + "(" + subQuery.GenerateSelectSql() + "),");
+                        // The subquery's parameters go along, as for an insert from a select.
+                        foreach (string key in subQuery.parameters.AllKeys)
+                        {
+                            parameters[key] = subQuery.parameters[key];
+                        }
                     }
                 }
                 selectSql.Remove(selectSql.Length - 1, 1);
@@ -1087,6 +1109,10 @@ namespace NDO
             if (groupBy != null)
             {
                 selectSql.Append(Environment.NewLine + groupBy.SqlString);
+            }
+            if (having != null)
+            {
+                selectSql.Append(Environment.NewLine + "HAVING " + having.SqlString);
             }
 
             if (orderBy != null)

@@ -306,21 +306,8 @@ namespace NDO
 		{
 			if(when == null && caseElse == null)
 				throw new FormatException("至少需要一个WHEN 或ELSE！");
-			switch(cs.col.DbType)
-			{
-				case DbType.AnsiString:
-				case DbType.AnsiStringFixedLength:
-				case DbType.String:
-				case DbType.StringFixedLength:
-				case DbType.Date:
-				case DbType.DateTime:
-				case DbType.Time:
-					cs.sb.Append(" THEN '").Append(Convert.ToString(val).Replace("'", "''")).Append("'");
-					break;
-				default:
-					cs.sb.Append(" THEN ").Append(val);
-					break;
-			}
+			// THEN and ELSE values are written by their own type, WHEN values by the column's.
+			cs.sb.Append(" THEN ").Append(Values.Literal(val));
 
 			if(when != null)
 				when.Parse();
@@ -347,21 +334,7 @@ namespace NDO
 		internal void Parse()
 		{
 			cs.sb.Append(Cons.NewLineTab2);
-			switch(cs.col.DbType)
-			{
-				case DbType.AnsiString:
-				case DbType.AnsiStringFixedLength:
-				case DbType.String:
-				case DbType.StringFixedLength:
-				case DbType.Date:
-				case DbType.DateTime:
-				case DbType.Time:
-					cs.sb.Append("ELSE '").Append(Convert.ToString(val).Replace("'", "''")).Append("'");
-					break;
-				default:
-					cs.sb.Append("ELSE ").Append(val);
-					break;
-			}
+			cs.sb.Append("ELSE ").Append(Values.Literal(val));
 			cs.sb.Append(Cons.NewLineTab2).Append("END ");
 		}
 	}

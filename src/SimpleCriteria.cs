@@ -69,6 +69,11 @@ namespace NDO
 					{
 						pname += "_OR";
 					}
+					// Each criterion binds a value of its own, also on a column bound before.
+					if(query.Params.Contains (pname))
+					{
+						pname += "_" + query.Params.Count;
+					}
 					sqlQuery += this.FormateParameterForSql(pname);
 
 					query.Params.Add(pname, PrepareValue(paramValue));

@@ -320,9 +320,12 @@ namespace NDO
 		/// <returns></returns>
 		public object Clone()
 		{
-			// Only the primary criterion is carried over, and it is the same instance, not a copy.
-			// Added And/Not conditions are not copied to the new Where.
-			return new Where( this.query , Criteria );
+			// The criteria are carried over as the same instances, not copies: the primary one
+			// and those added with And and Not.
+			Where where = new Where( this.query , Criteria );
+			foreach( ICriteria c in criterias )
+				where.criterias.Add( c );
+			return where;
 		}
 	}
 }

@@ -77,6 +77,57 @@ namespace NDO.Tests
 		}
 
 		[Fact]
+		public void SelectListCaseAndSubqueryWriteTheirValues()
+		{
+			INDOManager db = TestDb.Reset();
+			Query q = new Query("Person", db);
+			Query inIt = new Query("Person", db).Count("id").Where("dept_id", 2);
+			DataRow row = q.Select("name", q.Case("dept_id").When(1).Then("sales").Else("other").End().As("kind"), inIt).Where("id", 1).GetDataRow();
+			Assert.Equal(new object[] { "ann", "sales", 2L }, new object[] { row[0], row[1], Convert.ToInt64(row[2]) });
+		}
+
+		[Fact]
+		public void TwoCriteriaOnOneColumnAndArithmeticConditions()
+		{
+			INDOManager db = TestDb.Reset();
+			Query q = new Query("Person", db);
+			Assert.Equal(new object[] { 1, 5 }, Column(q.NewWhere("age", Op.GreaterOrEquals, 30).And("age", Op.LessThan, 36).GetDataTable(), "id"));
+			q = new Query("Person", db);
+			Assert.Equal(new object[] { 1, 5 }, Column(q.Where((q.NewCondition("age") >= 30) & (q.NewCondition("age") < 36)).Asc("id").GetDataTable(), "id"));
+			q = new Query("Person", db);
+			Assert.Equal(new object[] { 3, 5 }, Column(q.Where((q.NewCondition("age") + 5) > 38).Asc("id").GetDataTable(), "id"));
+		}
+
+		[Fact]
+		public void ReusedQueryStartsClean()
+		{
+			INDOManager db = TestDb.Reset();
+			Person rec = new Person();
+			Assert.Equal(2, rec.NewCondition("age").GT(34).GetDataTable().Rows.Count);
+			Assert.Equal(5L, rec.Count());
+			Query q = new Query("Person", db);
+			Assert.Equal(3, q.Select("dept_id").GroupBy("dept_id").GetDataTable().Rows.Count);
+			Assert.Equal(3, q.Distinct.Select("dept_id").GetDataTable().Rows.Count);
+			Assert.Equal(5, q.Select("dept_id").GetDataTable().Rows.Count);
+		}
+
+		[Fact]
+		public void ClonesKeepAddedCriteriaAndHavingFiltersGroups()
+		{
+			INDOManager db = TestDb.Reset();
+			Query q = new Query("Person", db);
+			Where w = q.NewWhere("dept_id", 2).And("age", Op.GreaterThan, 30);
+			Assert.Equal(new object[] { 3 }, Column(((Where)w.Clone()).GetDataTable(), "id"));
+			Having h = new Having(q, Ex.Equals("dept_id", 2));
+			h.And("age", Op.GreaterThan, 30);
+			Assert.Single(((Having)h.Clone()).Criterias);
+
+			q = new Query("Person", db);
+			DataTable groups = q.Count("Person", "id", "n").Select("dept_id").Where(Ex.NotEquals("name", "ann")).GroupBy("dept_id").Having(Ex.GreatThan("n", 1)).GetDataTable();
+			Assert.Equal(new object[] { 2 }, Column(groups, "dept_id"));
+		}
+
+		[Fact]
 		public void InsertsUpdatesAndDeletes()
 		{
 			INDOManager db = TestDb.Reset();
