@@ -234,8 +234,15 @@ namespace NDO
 			ActiveRecord tempRecord = Activator.CreateInstance(hasManyObj.Type) as ActiveRecord;
 			Query query = new Query(tempRecord.TableName);
 			// Child rows are matched where the registered column equals this record's primary key
-			// value.
-			query.Where(hasManyObj.column, ID);
+			// value. A Filter hides a Where, so a registered filter carries the key match too.
+			if (hasManyObj.filter != null)
+			{
+				query.Filter(hasManyObj.column + " = @" + hasManyObj.column + " AND (" + hasManyObj.filter + ")").AddParam(hasManyObj.column, ID);
+			}
+			else
+			{
+				query.Where(hasManyObj.column, ID);
+			}
 			if(hasManyObj.orderBy!=null && hasManyObj.orderBy.Trim()!="")
 			{
 				query.orderBy = new OrderBy(hasManyObj.orderBy);
@@ -490,10 +497,9 @@ namespace NDO
 			{
 				MarkDirty();
 				settings[columnName] = oValue;
-				// The dirty map uses Hashtable.Add, so setting the same column twice before the
-				// map is cleared throws ArgumentException. Clearing happens only in SetDefaults
-				// and the Load methods.
-				dirtyColumnSettings.Add(columnName, oValue);
+				// A column set again keeps its latest value. The map is cleared only in
+				// SetDefaults and the Load methods.
+				dirtyColumnSettings[columnName] = oValue;
 			}
 		}
 		
@@ -533,7 +539,7 @@ namespace NDO
 				// Only the first key column is used, so composite keys are reduced to their first
 				// column here and in the key-based load and delete methods.
 				settings[((TableSchema)Table).key.Columns[0].Name] = oValue;
-				dirtyColumnSettings.Add(((TableSchema)Table).key.Columns[0].Name, oValue);
+				dirtyColumnSettings[((TableSchema)Table).key.Columns[0].Name] = oValue;
 			}
 		}
 		
@@ -621,23 +627,13 @@ namespace NDO
             {
                 try
                 {
-                    // When the reader returns exactly as many fields as the schema has columns,
-                    // values are matched by position and stored under schema column names.
-                    // Otherwise the reader's own field names are used, so a partial or reordered
-                    // select still fills the right keys.
-                    bool isCount = dr.FieldCount == this.Table.Columns.Count;
+                    // Values are stored under the reader's own field names, so a partial or
+                    // reordered select still fills the right keys.
                     for (int i = 0; i < dr.FieldCount; i++)
                     {
                         if (!dr.IsDBNull(i))
                         {
-                            if (isCount)
-                            {
-                                SetValue(this.Table.Columns[i].Name, dr[i]);
-                            }
-                            else
-                            {
-                                SetValue(dr.GetName(i), dr[i]);
-                            }
+                            SetValue(dr.GetName(i), dr[i]);
                         }
                     }
                 }
@@ -807,27 +803,23 @@ namespace NDO
             IDataReader _reader = null;
             try
             {
+                long totalRows = -1;
+
+                // When the dialect reports SupportsIdentitySelectInInsert, the count is read from
+                // the same reader. Otherwise a separate COUNT runs first, while the query still
+                // holds its restriction, because one connection may not allow a second open reader.
+                if (!driver.Dialect.SupportsIdentitySelectInInsert)
+                {
+                    totalRows = query.CountPageRows();
+                }
                 _reader = query.GetReader(currentPageIndex, pageSize);
                 // False keeps the reader open so the count result set can still be read after the
                 // rows.
                 IList result = PopulateList(_reader, false);
 
-                long totalRows = -1;
-
-                // When the dialect reports SupportsIdentitySelectInInsert, the count is read from
-                // the same reader. Otherwise the reader is closed first and a separate COUNT query
-                // runs, because one connection may not allow a second open reader.
                 if (driver.Dialect.SupportsIdentitySelectInInsert)
                 {
                     totalRows = GetRowCount(_reader);
-                }
-                else
-                {
-                    if (_reader != null && _reader.IsClosed == false)
-                    {
-                        Db.CloseReader(ref _reader);
-                    }
-                    totalRows = Count();
                 }
                 
                 return new ListPage(result, totalRows,

@@ -78,14 +78,14 @@ namespace NDO
         }
 
         /// <summary>
-        /// With aggregates the select is Query's. Otherwise where-clause sources are checked in a
-        /// fixed order: a non-blank filter, then a where object, then a non-empty condition; with
-        /// none of them the select matches on set columns.
+        /// With aggregates or grouping the select is Query's. Otherwise where-clause sources are
+        /// checked in a fixed order: a non-blank filter, then a where object, then a non-empty
+        /// condition; with none of them the select matches on set columns.
         /// </summary>
         public override string GenerateSelectSql()
         {
-            // Aggregates, with their grouping, are only written by Query's select builder.
-            if (Funcs.Count > 0)
+            // Aggregates and grouping are only written by Query's select builder.
+            if (Funcs.Count > 0 || groupBy != null)
             {
                 commandText = base.GenerateSelectSql();
             }

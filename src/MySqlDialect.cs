@@ -18,6 +18,19 @@ namespace NDO
         }
 
         /// <summary>
+        /// Lets Insert send the identity select in the same batch as the INSERT.
+        /// </summary>
+        public override bool SupportsIdentitySelectInInsert
+        {
+            get { return true; }
+        }
+
+        public override string IdentitySelectString
+        {
+            get { return "SELECT LAST_INSERT_ID()"; }
+        }
+
+        /// <summary>
         /// Orders by the key and emits "LIMIT offset, count" with offset = currentPageIndex *
         /// pageSize, so page 0 is the first; page 1, size 10 gives "LIMIT 10, 10".
         /// </summary>

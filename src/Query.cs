@@ -1004,11 +1004,7 @@ namespace NDO
             {
                 stmt.CommandText = commandText = Db.Driver.Dialect.GenerateSqlForPageBySql(GenerateSelectSql(), currentPageIndex, pageSize, (this.Table as TableSchema).key.Columns[0].Name, "ASC");
             }
-            if (driver.Dialect.SupportsIdentitySelectInInsert)
-            {
-                stmt.CommandText = stmt.CommandText + ";" + this.GenerateCountSql();
-            }
-            return commandText;
+            return AddPageCount();
         }
 
         /// <summary>
@@ -1018,11 +1014,61 @@ namespace NDO
         public string GenerateSqlForPage(string keyName, int currentPageIndex, int pageSize)
         {
                 stmt.CommandText = commandText = Db.Driver.Dialect.GenerateSqlForPageBySql(GenerateSelectSql(), currentPageIndex, pageSize, keyName, "ASC");
+            return AddPageCount();
+        }
+
+        /// <summary>
+        /// Where the dialect batches, the count of the rows that the pages are taken from follows
+        /// the page in the same command, as a second result set.
+        /// </summary>
+        private string AddPageCount()
+        {
             if (driver.Dialect.SupportsIdentitySelectInInsert)
             {
-                stmt.CommandText = stmt.CommandText + ";" + this.GenerateCountSql();
+                string page = commandText;
+                stmt.CommandText = commandText = page + ";" + GeneratePageCountSql();
             }
             return commandText;
+        }
+
+        /// <summary>
+        /// Counts the rows of the select itself, with its restriction, joins and grouping; the
+        /// order is left out.
+        /// </summary>
+        private string GeneratePageCountSql()
+        {
+            OrderBy order = orderBy;
+            orderBy = null;
+            string sql = "SELECT COUNT(*) FROM (" + GenerateSelectSql() + ") TMP";
+            orderBy = order;
+            return sql;
+        }
+
+        /// <summary>
+        /// The number of rows that the pages are taken from, for dialects that do not batch: it
+        /// runs on a statement of its own before the page is read, and leaves the query's
+        /// restriction and parameters as they were.
+        /// </summary>
+        internal long CountPageRows()
+        {
+            IStatement pageStmt = stmt;
+            NameObjectCollection pageParameters = parameters;
+            parameters = new NameObjectCollection();
+            foreach (string key in pageParameters.AllKeys)
+            {
+                parameters[key] = pageParameters[key];
+            }
+            try
+            {
+                stmt = Db.CreateStatement(GeneratePageCountSql());
+                PrepareParameter();
+                return Convert.ToInt64(stmt.GetScalar());
+            }
+            finally
+            {
+                stmt = pageStmt;
+                parameters = pageParameters;
+            }
         }
 
         public virtual string GenerateSelectSql()

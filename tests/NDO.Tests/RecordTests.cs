@@ -19,11 +19,43 @@ namespace NDO.Tests
 		static Dept()
 		{
 			RegisteHasMany("Persons", typeof(Person), "dept_id", "id DESC", null);
+			RegisteHasMany("Elders", typeof(Person), "dept_id", "id", "age > 28");
 		}
 
 		public IList Persons
 		{
 			get { return GetMany("Persons"); }
+		}
+
+		public IList Elders
+		{
+			get { return GetMany("Elders"); }
+		}
+	}
+
+	public class Item : Entity
+	{
+	}
+
+	/// <summary>
+	/// MySQL without the batched identity and count select, as the dialects that cannot batch.
+	/// </summary>
+	public class UnbatchedDriver : NDO.Driver.MySqlDriver
+	{
+		private class UnbatchedDialect : MySqlDialect
+		{
+			public override bool SupportsIdentitySelectInInsert
+			{
+				get { return false; }
+			}
+		}
+
+		private Dialect dialect = new UnbatchedDialect();
+
+		public override Dialect Dialect
+		{
+			get { return dialect; }
+			set { }
 		}
 	}
 
@@ -113,6 +145,67 @@ namespace NDO.Tests
 			gus["name"] = "gus";
 			Assert.Equal(1, q.Insert());
 			Assert.Equal("gus", db.Find<PersonEntity>().Load(7)["name"]);
+		}
+
+		[Fact]
+		public void ColumnsSetTwiceLoadByNameAndChildrenFilter()
+		{
+			TestDb.Reset();
+			Person ann = (Person)ActiveRecord.FindById(typeof(Person), 1);
+			ann["age"] = 31;
+			ann["age"] = 32;
+			Assert.Equal(1, ann.Save());
+			ann["age"] = 33;
+			Assert.Equal(1, ann.Save());
+			Assert.Equal(33, ((ActiveRecord)ActiveRecord.FindById(typeof(Person), 1))["age"]);
+
+			IList reordered = new Person().PopulateList(new Query("Person").Select("name", "id", "age", "dept_id", "note").Where("id", 2).GetReader());
+			Assert.Equal("bob", ((Person)Assert.Single(reordered))["name"]);
+			Assert.Equal(new object[] { 3 }, Ids(((Dept)ActiveRecord.FindById(typeof(Dept), 2)).Elders));
+		}
+
+		[Fact]
+		public void NewAutoIncrementKeyComesBack()
+		{
+			INDOManager db = TestDb.Reset();
+			ActiveRecord pen = new ActiveRecord("Item");
+			pen["title"] = "pen";
+			pen.Save();
+			Assert.NotEqual(0L, Convert.ToInt64(pen["id"]));
+			pen["title"] = "ink";
+			Assert.Equal(1, pen.Save());
+
+			EntityQuery q = db.Find<Item>();
+			Entity cup = q.Get();
+			cup["title"] = "cup";
+			q.Insert();
+			Assert.Equal(Convert.ToInt64(pen["id"]) + 1, Convert.ToInt64(cup["id"]));
+			Assert.Equal(new object[] { "ink", "cup" }, new Query("Item").Asc("id").GetDataTable().Rows.Cast<DataRow>().Select(r => r["title"]).ToArray());
+		}
+
+		[Fact]
+		public void PageTotalsCountTheRestrictedRowsOnBothPaths()
+		{
+			TestDb.Reset();
+			INDOManager unbatched = NDOManager.GetInstance(new UnbatchedDriver { ConnectionString = TestDb.ConnectionString });
+			foreach (INDOManager db in new[] { NDOManager.Instance, unbatched })
+			{
+				ActiveRecord inDept = new ActiveRecord("Person", db);
+				inDept["dept_id"] = 2;
+				IPaginatedPage page = inDept.ListPage(0, 1);
+				Assert.Equal(new object[] { 3 }, Ids(page.Items));
+				Assert.Equal(2L, page.TotalRows);
+				ActiveRecord older = new ActiveRecord("Person", db);
+				older.Query.Where("age", Op.GreaterThan, 28);
+				Assert.Equal(3L, older.ListPage(1, 2).TotalRows);
+			}
+		}
+
+		[Fact]
+		public void EntityQueryGroupsWithoutAggregates()
+		{
+			INDOManager db = TestDb.Reset();
+			Assert.Equal(3, db.Find<PersonEntity>().GroupBy("dept_id").Find().Count);
 		}
 
 		[Fact]
