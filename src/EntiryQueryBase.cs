@@ -66,10 +66,10 @@ namespace NDO
                 rows = stmt.Update();
 
                 //access
-                if (driver is JetDriver)
+                if (driver is JetDriver && (Table as TableSchema).Key.Columns[0].IsIndentity)
                 {
                     // Jet cannot batch the identity select, so it runs as a second command after
-                    // the insert.
+                    // the insert, and only an identity key takes it.
                     ID = stmt.GetScalar(driver.Dialect.IdentitySelectString);
                 }
             }
@@ -222,7 +222,7 @@ namespace NDO
 
         /// <summary>
         /// Throws when a required column (not nullable, no default, not key, not identity) is
-        /// unset; identity columns are never put in SET.
+        /// unset, except for OledbDriver, as in the insert; identity columns are never put in SET.
         /// </summary>
         private string GetUpdateSql()
         {
@@ -233,7 +233,7 @@ namespace NDO
                 ColumnSchema colum = (Table as TableSchema).Columns[i];
                 if (!dirtyColumnSettings.Contains(colum.Name))
                 {
-                    if (!colum.IsNullable && colum.DefaultValue == null && !colum.IsPK && !colum.IsIndentity)
+                    if (!colum.IsNullable && colum.DefaultValue == null && !colum.IsPK && !colum.IsIndentity && !(driver is OledbDriver))
                     {
                         throw new ColumnValueNullException(colum.Name + " 不允许为空!");
                     }

@@ -101,10 +101,10 @@ namespace NDO
                     {
                         return DbType.Decimal;
                     }
-                // SQL Server float is mapped to Single here, although float defaults to 8 bytes.
+                // SQL Server float defaults to 8 bytes.
                 case "float":
                     {
-                        return DbType.Single;
+                        return DbType.Double;
                     }
                 case "image":
                     {
@@ -162,11 +162,10 @@ namespace NDO
                     {
                         return DbType.AnsiString;
                     }
-                // timestamp is a row-version binary value here, not a time, yet it maps to
-                // DbType.Time.
+                // timestamp is a row-version binary value, not a time.
                 case "timestamp":
                     {
-                        return DbType.Time;
+                        return DbType.Binary;
                     }
                 case "tinyint":
                     {

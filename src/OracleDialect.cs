@@ -19,30 +19,29 @@ namespace NDO
         }
 
         /// <summary>
-        /// Page 0 keeps only ROWNUM &lt;= pageSize. ROWNUM is assigned before ORDER BY, so rows are
-        /// picked first and sorted after.
+        /// Page 0 keeps only ROWNUM &lt;= pageSize. ROWNUM is assigned before ORDER BY, so the rows
+        /// are ordered in an inner select and cut after.
         /// </summary>
         public override string GenerateSqlForPageByTableName(string tableName, int currentPageIndex, int pageSize, string primaryKeyName, string orderBy)
         {
             if (currentPageIndex == 0)
             {
-                return string.Format("SELECT  * FROM {0} t WHERE ROWNUM <= {1} ORDER BY {2} {3}", tableName, pageSize.ToString(), primaryKeyName, orderBy);
+                return string.Format("SELECT  * FROM ( SELECT * FROM {0} ORDER BY {2} {3}) t WHERE ROWNUM <= {1}", tableName, pageSize.ToString(), primaryKeyName, orderBy);
             }
             else
             {
                 // Page 2, size 10 gives rows with ROWNUM 21 to 30: startCount 20, endCount 30.
                 int startCount = currentPageIndex * pageSize;
                 int endCount = ((currentPageIndex + 1) * pageSize);
-                string format = "SELECT *  FROM ( SELECT ROWNUM r ,t1.* FROM {0} t1 WHERE ROWNUM <= {1} ORDER BY {3} {4}) t2 WHERE t2.r > {2}";
+                string format = "SELECT *  FROM ( SELECT ROWNUM r ,t1.* FROM ( SELECT * FROM {0} ORDER BY {3} {4}) t1 WHERE ROWNUM <= {1}) t2 WHERE t2.r > {2}";
                 return string.Format(format, tableName, endCount.ToString(), startCount.ToString(), primaryKeyName, orderBy);
             }
         }
 
         public override string GenerateSqlForPageBySql(string sql, int currentPageIndex, int pageSize, string primaryKeyName, string orderBy)
         {
-            // The SQL is used in the table-name slot, so it must be something FROM accepts, such
-            // as a parenthesised subquery.
-            return this.GenerateSqlForPageByTableName(sql, currentPageIndex, pageSize, primaryKeyName, orderBy);
+            // The SQL goes into the table-name slot as a parenthesised subquery.
+            return this.GenerateSqlForPageByTableName("( " + sql + " )", currentPageIndex, pageSize, primaryKeyName, orderBy);
         }
 
         #region override
@@ -60,7 +59,8 @@ namespace NDO
 
         private static DbType GetDbType(BaseColumnSchema col)
         {
-            switch (col.ColumnType.ToLower().ToLower())
+            // TIMESTAMP(6) and the like are matched without their precision.
+            switch (col.ColumnType.ToLower().Split('(')[0])
             {
                 case "char":
                     {
@@ -128,7 +128,7 @@ namespace NDO
                         return DbType.DateTime;
                     }
                 case "raw":
-                case "longraw":
+                case "long raw":
                 case "blob":
                     {
                         return DbType.Binary;

@@ -464,8 +464,13 @@ namespace NDO.Driver
 		/// <param name="value">value</param>
 		public virtual void SetParameterValue(IDbDataParameter p, object value)
 		{
-			// The name is replaced with GetNamedParameter's result, which by default is "?".
-			p.ParameterName =GetNamedParameter(p.ParameterName);
+			// The name takes the driver's named form; a driver without one (GetNamedParameter's
+			// default "?") leaves the name as it is, so derived parameters keep theirs.
+			string name =GetNamedParameter(p.ParameterName);
+			if(name != "?")
+			{
+				p.ParameterName =name;
+			}
 			p.Value = ( value == null? DBNull.Value : value);
 		}
 
@@ -998,6 +1003,15 @@ namespace NDO.Driver
 		public override IDbDataAdapter CreateDataAdapter()
 		{
 			return new Jet.JetDbDataAdapter();
+		}
+
+		/// <summary>
+		/// A JetDbCommand derives through the OleDbCommand it wraps.
+		/// </summary>
+		public override void DeriveParameters(IDbCommand cmd)
+		{
+			Jet.JetDbCommand jetCommand = cmd as Jet.JetDbCommand;
+			base.DeriveParameters(jetCommand != null ? jetCommand.Command : cmd);
 		}
 
 		#endregion

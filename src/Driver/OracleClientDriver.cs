@@ -59,9 +59,19 @@ namespace NDO.Driver
 		
 
 		/// <summary>
-		/// 获得外键的SQL
+		/// 获得外键的SQL: the foreign keys of other tables that refer to this one.
 		/// </summary>
-		private const string SqlForFKs=	"";
+		private const string SqlForFKs=	"Select fc.TABLE_NAME FkTableName,fc.COLUMN_NAME FkColumnName,pc.COLUMN_NAME PkColumnName "+
+			"From User_Constraints f "+
+			"Inner Join User_Constraints p On p.CONSTRAINT_NAME = f.R_CONSTRAINT_NAME "+
+			"Inner Join User_Cons_Columns fc On fc.CONSTRAINT_NAME = f.CONSTRAINT_NAME "+
+			"Inner Join User_Cons_Columns pc On pc.CONSTRAINT_NAME = p.CONSTRAINT_NAME And pc.POSITION = fc.POSITION "+
+			"Where f.CONSTRAINT_TYPE = 'R' And p.TABLE_NAME = :tbName";
+
+		/// <summary>
+		/// 取数据库存储过程名称SQL语句
+		/// </summary>
+		private const string SqlForAllProcedures="select OBJECT_NAME Name from user_objects where OBJECT_TYPE='PROCEDURE' order by OBJECT_NAME";
 		
 		/// <summary>
 		/// 取数据库表名SQL语句
@@ -186,14 +196,17 @@ namespace NDO.Driver
 			this.Dialect.CheckColumn(col);
 		}
 	
-		private void LoadAllColumns(INDOManager nm,TableSchema tb)
+		/// <summary>
+		/// User_Tab_Columns holds the columns of views as well as of tables.
+		/// </summary>
+		private void LoadAllColumns(INDOManager nm,BasicTableSchema tb)
 		{
 			StringBuilder sb=new StringBuilder();
 			using(IDataReader colReader=nm.CreateStatement(SqlForColumnInfoList).MakeInParam("tbName",tb.Name).GetReader())
 			{
 				while(colReader.Read())
 				{
-					ColumnSchema col=new ColumnSchema();
+					BaseColumnSchema col=tb is TableSchema?(BaseColumnSchema)new ColumnSchema():new ViewColumnSchema();
 					col.Name=(string)colReader[0];
 					// The column is added to the table before its details are read, so a failure
 					// inside LoadColumn still leaves a named column in the table.
@@ -226,6 +239,18 @@ namespace NDO.Driver
 		}
 		private void LoadFKs(INDOManager nm,TableSchema tb)
 		{
+			using(IDataReader fkReader=nm.CreateStatement(SqlForFKs).MakeInParam("tbName",tb.Name).GetReader())
+			{
+				while(fkReader.Read())
+				{
+					RelationSchema rs=new RelationSchema();
+					rs.PrimaryKeyTable=tb.Name;
+					rs.ForeignKeyTable=fkReader.GetString(0);
+					rs.ForeignKeyColumn=fkReader.GetString(1);
+					rs.PrimaryKeyColumn=fkReader.GetString(2);
+					tb.Relations.Add(rs);
+				}
+			}
 		}
 
 		/// <summary>
@@ -300,7 +325,22 @@ namespace NDO.Driver
 		/// <returns></returns>
 		public override StringCollection GetSPList()
 		{
-			return base.GetSPList();
+			StringCollection spNames=new StringCollection();
+			try
+			{
+				using(IDataReader reader=NDOManager.GetInstance(this).CreateStatement(SqlForAllProcedures).GetReader())
+				{
+					while(reader.Read())
+					{
+						spNames.Add(reader.GetString(0));
+					}
+				}
+			}
+			catch(Exception exp)
+			{
+				log.Error(exp.Message,exp);
+			}
+			return spNames;
 		}
 
 		/// <summary>
@@ -345,7 +385,25 @@ namespace NDO.Driver
 		/// <returns></returns>
 		public override ViewSchema GetViewSchema(string vwName)
 		{
-			return base.GetViewSchema(vwName);
+			// Cached before loading, as tables are.
+			if(this.DbSchema.Views[vwName]!=null)
+				return this.DbSchema.Views[vwName];
+
+			ViewSchema vw=new ViewSchema();
+			vw.Name=vwName;
+			this.DbSchema.Views.Add(vwName,vw);
+			try
+			{
+				using(INDOManager nm=NDOManager.GetInstance(this))
+				{
+					LoadAllColumns(nm,vw);
+				}
+			}
+			catch(Exception exp)
+			{
+				log.Error(exp.Message,exp);
+			}
+			return vw;
 		}
 		
 		/// <summary>

@@ -14,12 +14,10 @@ namespace NDO.Driver
 		private const string SqlForAllTables = "select a.TABLE_NAME AS [Name] from INFORMATION_SCHEMA.TABLES a where a.table_name !='dtproperties' and a.table_type='BASE TABLE'";
 		private const string SqlForAllViews = "select TABLE_NAME AS [Name] from INFORMATION_SCHEMA.TABLES where table_name not in('syssegments','sysconstraints') and table_type='VIEW'";
 		/// <summary>
-		/// Joined with PARAMETERS, so a procedure is listed once per parameter and procedures with
-		/// no parameters are not listed.
+		/// Each procedure once, with or without parameters.
 		/// </summary>
-		private const string SqlForAllProcedures="select a.SPECIFIC_NAME as SpName from INFORMATION_SCHEMA.PARAMETERS a inner join "
-												+"INFORMATION_SCHEMA.ROUTINES b on a.SPECIFIC_NAME =b.SPECIFIC_NAME where "
-												+"a.SPECIFIC_NAME not like 'dt_%' and b.ROUTINE_TYPE ='PROCEDURE' order by a.SPECIFIC_NAME";
+		private const string SqlForAllProcedures="select b.SPECIFIC_NAME as SpName from INFORMATION_SCHEMA.ROUTINES b where "
+												+"b.SPECIFIC_NAME not like 'dt_%' and b.ROUTINE_TYPE ='PROCEDURE' order by b.SPECIFIC_NAME";
 		private const string SqlForPKs = "SELECT a.TABLE_NAME,b.COLUMN_NAME,a.CONSTRAINT_TYPE FROM INFORMATION_SCHEMA.TABLE_CONSTRAINTS a INNER JOIN INFORMATION_SCHEMA.CONSTRAINT_COLUMN_USAGE b "+
 										"ON a.CONSTRAINT_NAME = b.CONSTRAINT_NAME";
 		private const string SqlForFKs = @"SELECT 

@@ -28,9 +28,8 @@ namespace NDO.Driver
 				{
 					return false;
 				}
-				// TrimEnd removes every trailing ';' or '1', not just one ";1" suffix, so
-				// "proc1;1" becomes "proc".
-				row["PROCEDURE_NAME"] = name.TrimEnd(';', '1');
+				// Only the one ";1" suffix goes, so "proc1;1" becomes "proc1".
+				row["PROCEDURE_NAME"] = name.EndsWith(";1") ? name.Substring(0, name.Length - 2) : name;
 				return true;
 			}
 	}

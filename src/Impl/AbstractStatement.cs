@@ -337,6 +337,16 @@ namespace NDO.Impl
 
 		}
 
+		/// <summary>
+		/// The adapter as a DbDataAdapter, for the Fill overloads that IDbDataAdapter lacks: the Jet
+		/// adapter is a wrapper and hands over the OleDbDataAdapter it holds.
+		/// </summary>
+		protected static DbDataAdapter ToDbDataAdapter(IDbDataAdapter adapter)
+		{
+			NDO.Jet.JetDbDataAdapter jetAdapter = adapter as NDO.Jet.JetDbDataAdapter;
+			return jetAdapter != null ? jetAdapter.DbDataAdapter : (DbDataAdapter)adapter;
+		}
+
 		protected virtual IDbDataAdapter PrepareAdapter()
 		{
 			IDbDataAdapter adapter = null;
@@ -630,7 +640,7 @@ namespace NDO.Impl
 					return null;
 				}
 				DS = new DataSet();
-				(adapter as DbDataAdapter).Fill(DS, startRecord, length, tableName);
+				ToDbDataAdapter(adapter).Fill(DS, startRecord, length, tableName);
 				if (Db.AutoClose)
 				{
 					Db.Close();
@@ -759,16 +769,7 @@ namespace NDO.Impl
 					return null;
 				}
 				dt = new DataTable();
-				// The Jet adapter wraps an inner adapter, and Fill is called on that inner adapter
-				// because the wrapper is not a DbDataAdapter.
-				if (adapter is NDO.Jet.JetDbDataAdapter)
-				{
-					((System.Data.Common.DbDataAdapter)((NDO.Jet.JetDbDataAdapter)adapter).DbDataAdapter).Fill(dt);
-				}
-				else
-				{
-					((System.Data.Common.DbDataAdapter)adapter).Fill(dt);
-				}
+				ToDbDataAdapter(adapter).Fill(dt);
 				if (Db.AutoClose)
 				{
 					Db.Close();
@@ -984,7 +985,7 @@ namespace NDO.Impl
 				{
 					return;
 				}
-				((DbDataAdapter)adapter).Fill(ds, tableName);
+				ToDbDataAdapter(adapter).Fill(ds, tableName);
 				if (Db.AutoClose)
 				{
 					Db.Close();
@@ -1056,7 +1057,7 @@ namespace NDO.Impl
 				{
 					return;
 				}
-				((DbDataAdapter)adapter).Fill(tb);
+				ToDbDataAdapter(adapter).Fill(tb);
 				if (Db.AutoClose)
 				{
 					Db.Close();

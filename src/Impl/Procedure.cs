@@ -621,8 +621,8 @@ namespace NDO.Impl
 
         /// <summary>
         /// startRecord is zero-based and length is the maximum number of rows. For example, 20 and
-        /// 10 load rows 21 to 30. The driver's adapter must derive from DbDataAdapter, or the cast
-        /// throws InvalidCastException.
+        /// 10 load rows 21 to 30. The Jet adapter is unwrapped; any other adapter must derive from
+        /// DbDataAdapter, or the cast throws InvalidCastException.
         /// </summary>
         public DataSet GetDataSet(string tableName, int startRecord, int length, params object[] ps)
         {
@@ -638,7 +638,7 @@ namespace NDO.Impl
                     return null;
 
                 ds = new DataSet(tableName);
-                ((DbDataAdapter)adp).Fill(ds, startRecord, length, tableName);
+                ToDbDataAdapter(adp).Fill(ds, startRecord, length, tableName);
 
                 if (Db.AutoClose)
                     Db.Close();
@@ -672,7 +672,7 @@ namespace NDO.Impl
                     return null;
 
                 dt = new DataTable();
-                ((DbDataAdapter)adp).Fill(dt);
+                ToDbDataAdapter(adp).Fill(dt);
 
                 if (Db.AutoClose)
                     Db.Close();
@@ -744,7 +744,7 @@ namespace NDO.Impl
                 if (adp == null)
                     return;
 
-                ((DbDataAdapter)adp).Fill(ds, tableName);
+                ToDbDataAdapter(adp).Fill(ds, tableName);
 
                 if (Db.AutoClose)
                     Db.Close();
@@ -780,7 +780,7 @@ namespace NDO.Impl
                 if (adp == null)
                     return;
 
-                ((DbDataAdapter)adp).Fill(ds, startRecord, length, tableName);
+                ToDbDataAdapter(adp).Fill(ds, startRecord, length, tableName);
 
                 if (Db.AutoClose)
                     Db.Close();
@@ -829,7 +829,7 @@ namespace NDO.Impl
                 if (adp == null)
                     return;
 
-                ((DbDataAdapter)adp).Fill(tb);
+                ToDbDataAdapter(adp).Fill(tb);
 
                 if (Db.AutoClose)
                     Db.Close();

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Data.Odbc;
 using System.Data.OleDb;
 using System.Data.OracleClient;
@@ -68,7 +69,8 @@ namespace NDO.Tests
 			Assert.Equal(new object[] { DbType.Int64, 8, ParameterDirection.Output }, new object[] { p.DbType, p.Size, p.Direction });
 			driver.SetParameterValue(p, null);
 			Assert.Equal(DBNull.Value, p.Value);
-			Assert.Equal(named, p.ParameterName);
+			// A driver with no named form leaves the name as it is.
+			Assert.Equal(named == "?" ? inParameter : named, p.ParameterName);
 
 			IDbCommand cmd = driver.CreateCommand();
 			cmd.Parameters.Add(driver.CreateParameter("id", 1));
@@ -93,11 +95,7 @@ namespace NDO.Tests
 			Assert.False(access.SupportsIdentitySelectInInsert);
 			Assert.Equal("select @@identity", access.IdentitySelectString);
 
-			Dialect oracle = new OracleDialect();
-			Assert.Equal("SELECT  * FROM t t WHERE ROWNUM <= 10 ORDER BY id ASC", oracle.GenerateSqlForPageByTableName("t", 0, 10, "id", "ASC"));
-			Assert.Equal("SELECT *  FROM ( SELECT ROWNUM r ,t1.* FROM t t1 WHERE ROWNUM <= 30 ORDER BY id ASC) t2 WHERE t2.r > 20", oracle.GenerateSqlForPageByTableName("t", 2, 10, "id", "ASC"));
-			Assert.Equal(oracle.GenerateSqlForPageByTableName("(SELECT a FROM t)", 1, 10, "id", "ASC"), oracle.GenerateSqlForPageBySql("(SELECT a FROM t)", 1, 10, "id", "ASC"));
-			Assert.Throws<Exception>(() => oracle.IdentitySelectString);
+			Assert.Throws<Exception>(() => new OracleDialect().IdentitySelectString);
 
 			Dialect mysql = new MySqlDialect();
 			Assert.Equal("SELECT *  FROM t ORDER BY id ASC LIMIT 0, 10", mysql.GenerateSqlForPageByTableName("t", 0, 10, "id", "ASC"));
@@ -107,6 +105,23 @@ namespace NDO.Tests
 
 		private class BaseDialect : Dialect
 		{
+		}
+
+		[Fact]
+		public void OraclePagesAreOrderedBeforeROWNUMCutsThem()
+		{
+			// MariaDB's Oracle mode applies ROWNUM as Oracle does; its own pool keeps the mode away
+			// from the other tests.
+			TestDb.Reset();
+			INDOManager db = NDOManager.GetInstance(DBDriver.GetInstance("mysql", TestDb.ConnectionString + ";Pooling=false"));
+			db.AutoClose = false;
+			db.CreateStatement("SET sql_mode = ORACLE").Update();
+			Dialect oracle = new OracleDialect();
+			Func<int, object[]> page = i => db.CreateStatement(oracle.GenerateSqlForPageBySql("SELECT id, name FROM Person", i, 2, "id", "DESC")).GetDataTable()
+				.Rows.Cast<DataRow>().Select(r => r["id"]).ToArray();
+			Assert.Equal(new object[] { 5, 4 }, page(0));
+			Assert.Equal(new object[] { 3, 2 }, page(1));
+			db.Dispose();
 		}
 
 		[Fact]
@@ -129,6 +144,10 @@ namespace NDO.Tests
 		[InlineData(typeof(MsSql2000Dialect), "VARCHAR", 0, 0, DbType.AnsiString, 0)]
 		[InlineData(typeof(MsSql2000Dialect), "MONEY", 0, 0, DbType.Currency, 0)]
 		[InlineData(typeof(MsSql2000Dialect), "XML", 0, 0, DbType.String, 0)]
+		[InlineData(typeof(MsSql2000Dialect), "FLOAT", 0, 0, DbType.Double, 0)]
+		[InlineData(typeof(MsSql2000Dialect), "TIMESTAMP", 0, 0, DbType.Binary, 0)]
+		[InlineData(typeof(OracleDialect), "TIMESTAMP(6)", 0, 0, DbType.DateTime, 0)]
+		[InlineData(typeof(OracleDialect), "LONG RAW", 0, 0, DbType.Binary, 0)]
 		[InlineData(typeof(OracleDialect), "NUMBER", 1, 0, DbType.Boolean, 1)]
 		[InlineData(typeof(OracleDialect), "NUMBER", 3, 0, DbType.Byte, 3)]
 		[InlineData(typeof(OracleDialect), "NUMBER", 5, 0, DbType.Int16, 5)]
@@ -159,7 +178,7 @@ namespace NDO.Tests
 			ProcedureNameProbe sql = new ProcedureNameProbe();
 			Assert.Null(sql.Check("dt_helper;1"));
 			Assert.Null(sql.Check("GetUser;0"));
-			Assert.Equal("GetUser", sql.Check("GetUser;1"));
+			Assert.Equal("Proc1", sql.Check("Proc1;1"));
 		}
 	}
 }
