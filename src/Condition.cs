@@ -905,11 +905,7 @@ public class Condition
             {
                 name += "_OR";
             }
-            // Each criterion binds a value of its own, also on a column bound before.
-            if (query.Params.Contains(name))
-            {
-                name += "_" + query.Params.Count;
-            }
+            name = query.NewParamName(name);
             switch (op)
             {
                 case ConditionOp.GreaterThan: sb.Append(" > "); break;

@@ -143,25 +143,31 @@ namespace NDO
 
 		public void Commit()
 		{
-			if (transaction != null)
-			{
-				IDbTransaction t = transaction;
-				transaction = null;
-				t.Commit();
-				if (autoClose)
-				{
-					Close();
-				}
-			}
+			EndTransaction(true);
 		}
 
 		public void Rollback()
+		{
+			EndTransaction(false);
+		}
+
+		/// <summary>
+		/// Ends the open transaction, if any, then closes the connection when AutoClose is on.
+		/// </summary>
+		private void EndTransaction(bool commit)
 		{
 			if (transaction != null)
 			{
 				IDbTransaction t = transaction;
 				transaction = null;
-				t.Rollback();
+				if (commit)
+				{
+					t.Commit();
+				}
+				else
+				{
+					t.Rollback();
+				}
 				if (autoClose)
 				{
 					Close();

@@ -688,6 +688,15 @@ namespace NDO
             parameters.Add(parmaName, value);
             return this;
         }
+
+        /// <summary>
+        /// The name for a criterion's parameter: a name already bound gets the count as suffix,
+        /// so each criterion binds a value of its own, also on a column bound before.
+        /// </summary>
+        internal string NewParamName(string name)
+        {
+            return parameters.Contains(name) ? name + "_" + parameters.Count : name;
+        }
         #endregion
 
         #region Insert Update Delete中使用到的属性及方法

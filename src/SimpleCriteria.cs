@@ -69,11 +69,7 @@ namespace NDO
 					{
 						pname += "_OR";
 					}
-					// Each criterion binds a value of its own, also on a column bound before.
-					if(query.Params.Contains (pname))
-					{
-						pname += "_" + query.Params.Count;
-					}
+					pname = query.NewParamName(pname);
 					sqlQuery += this.FormateParameterForSql(pname);
 
 					query.Params.Add(pname, PrepareValue(paramValue));

@@ -66,6 +66,30 @@ namespace NDO.Driver
 			get{return this.connectionString+"_DbSchema";}			
 		}
 
+		/// <summary>
+		/// The first column of each row the SQL returns. A failure is logged under the driver's
+		/// type and the names read before it are returned.
+		/// </summary>
+		protected StringCollection GetNames(INDOManager nm, string sql)
+		{
+			StringCollection list = new StringCollection();
+			try
+			{
+				using(IDataReader dr = nm.CreateStatement(sql).GetReader())
+				{
+					while(dr.Read())
+					{
+						list.Add(dr.GetValue(0).ToString());
+					}
+				}
+			}
+			catch(Exception e)
+			{
+				LogManager.GetLogger(GetType()).Error(e.Message,e);
+			}
+			return list;
+		}
+
 		internal virtual StringCollection GetTableList(INDOManager nm)
 		{
 			return new StringCollection();
@@ -1450,26 +1474,6 @@ namespace NDO.Driver
 				log.Error(e.Message,e);
 			}
 			return vs;
-		}
-
-		private StringCollection GetNames(INDOManager nm, string sql)
-		{
-			StringCollection list = new StringCollection();
-			try
-			{
-				using(IDataReader dr = nm.CreateStatement(sql).GetReader())
-				{
-					while(dr.Read())
-					{
-						list.Add(dr.GetValue(0).ToString());
-					}
-				}
-			}
-			catch(Exception e)
-			{
-				log.Error(e.Message,e);
-			}
-			return list;
 		}
 
 		internal override StringCollection GetTableList(INDOManager nm)

@@ -325,22 +325,7 @@ namespace NDO.Driver
 		/// <returns></returns>
 		public override StringCollection GetSPList()
 		{
-			StringCollection spNames=new StringCollection();
-			try
-			{
-				using(IDataReader reader=NDOManager.GetInstance(this).CreateStatement(SqlForAllProcedures).GetReader())
-				{
-					while(reader.Read())
-					{
-						spNames.Add(reader.GetString(0));
-					}
-				}
-			}
-			catch(Exception exp)
-			{
-				log.Error(exp.Message,exp);
-			}
-			return spNames;
+			return GetNames(NDOManager.GetInstance(this),SqlForAllProcedures);
 		}
 
 		/// <summary>
