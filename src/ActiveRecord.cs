@@ -627,13 +627,15 @@ namespace NDO
             {
                 try
                 {
-                    // Values are stored under the reader's own field names, so a partial or
-                    // reordered select still fills the right keys.
+                    // Each field is matched to the schema column of that name, whatever its case,
+                    // and stored under the column's own name, so a partial or reordered select
+                    // still fills the right keys. A field the table lacks keeps the reader's name.
                     for (int i = 0; i < dr.FieldCount; i++)
                     {
                         if (!dr.IsDBNull(i))
                         {
-                            SetValue(dr.GetName(i), dr[i]);
+                            BaseColumnSchema column = this.Table.Columns[dr.GetName(i)];
+                            SetValue(column != null ? column.Name : dr.GetName(i), dr[i]);
                         }
                     }
                 }

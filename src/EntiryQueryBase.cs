@@ -66,10 +66,10 @@ namespace NDO
                 rows = stmt.Update();
 
                 //access
-                if (driver is JetDriver && (Table as TableSchema).Key.Columns[0].IsIndentity)
+                if (driver is JetDriver)
                 {
                     // Jet cannot batch the identity select, so it runs as a second command after
-                    // the insert, and only an identity key takes it.
+                    // the insert.
                     ID = stmt.GetScalar(driver.Dialect.IdentitySelectString);
                 }
             }

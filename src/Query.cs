@@ -1012,8 +1012,9 @@ namespace NDO
             if (!IsView)
             {
                 stmt.CommandText = commandText = Db.Driver.Dialect.GenerateSqlForPageBySql(GenerateSelectSql(), currentPageIndex, pageSize, (this.Table as TableSchema).key.Columns[0].Name, "ASC");
+                return AddPageCount();
             }
-            return AddPageCount();
+            return commandText;
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace NDO.Driver
 		}
 			/// <summary>
 			/// Rows for names starting with "dt_" and names ending in ";0" are rejected; for the
-			/// rest, trailing ';' and '1' characters are trimmed.
+			/// rest, one trailing ";1" suffix is removed.
 			/// </summary>
 			protected override bool IsCheckPass(DataRow row)
 			{

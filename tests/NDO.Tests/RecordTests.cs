@@ -161,6 +161,11 @@ namespace NDO.Tests
 
 			IList reordered = new Person().PopulateList(new Query("Person").Select("name", "id", "age", "dept_id", "note").Where("id", 2).GetReader());
 			Assert.Equal("bob", ((Person)Assert.Single(reordered))["name"]);
+			IDataReader upper = NDOManager.Instance.CreateStatement("SELECT ID, NAME, AGE FROM Person ORDER BY id").GetReader();
+			upper.Read();
+			ActiveRecord first = new ActiveRecord("Person");
+			first.Load(upper);
+			Assert.Equal(new object[] { 1, "ann" }, new[] { first["id"], first["name"] });
 			Assert.Equal(new object[] { 3 }, Ids(((Dept)ActiveRecord.FindById(typeof(Dept), 2)).Elders));
 		}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using NDO.Driver;
 using Xunit;
@@ -64,6 +65,8 @@ namespace NDO.Tests
 				Assert.False(reader.Read());
 			}
 			Assert.Equal(0, new Query("Person").GetDataSet(3, 2).Tables[0].Rows.Count);
+			Assert.ThrowsAny<ArgumentException>(() => new Query("PersonView").GetDataSet(0, 3));
+			Assert.Equal(3, new Query("PersonView").GetDataSet("id", 0, 3).Tables[0].Rows.Count);
 		}
 	}
 }
