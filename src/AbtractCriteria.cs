@@ -81,7 +81,7 @@ namespace NDO
 			}
 			object v = this.PrepareValue(val);
 			if (IsNumeric(v))
-				str += v.ToString ();
+				str += Convert.ToString (v, System.Globalization.CultureInfo.InvariantCulture);
 			else
 				str += "'" + v.ToString ().Replace("'", "''") + "'";
 			return str;

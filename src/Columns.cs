@@ -37,7 +37,7 @@ namespace NDO
 			set
 			{
 				fields = value;
-				if (fields != null && fields.Length > 0) sqlString = String.Join(",",fields);
+				sqlString = (fields != null && fields.Length > 0) ? String.Join(",",fields) : "";
 			}
 		}
 

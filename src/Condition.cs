@@ -139,24 +139,26 @@ public class Condition
             {
                 if (ret.query.IsSingleTableQuery)
                 {
-                    ret.sqlString += ret.query.Provider.FormatParameterForSql(ret.name) + " AND " 
-                        + ret.query.Provider.FormatParameterForSql("_Another_" + ret.name);
+                    string low = ret.query.NewParamName(ret.name), high = ret.query.NewParamName("_Another_" + ret.name);
+                    ret.sqlString += ret.query.Provider.FormatParameterForSql(low) + " AND " 
+                        + ret.query.Provider.FormatParameterForSql(high);
 
-                    ret.query.Params[name] = val1;
-                    ret.query.Params["_Another_" + name] = val2;
+                    ret.query.Params[low] = val1;
+                    ret.query.Params[high] = val2;
                 }
                 else
                 {
-                    ret.sqlString += ret.query.Provider.FormatParameterForSql(ret.tableName + "_" + ret.name) + " AND "
-                        + ret.query.Provider.FormatParameterForSql(ret.tableName + "_Another_" + ret.name);
+                    string low = ret.query.NewParamName(ret.tableName + "_" + ret.name), high = ret.query.NewParamName(ret.tableName + "_Another_" + ret.name);
+                    ret.sqlString += ret.query.Provider.FormatParameterForSql(low) + " AND "
+                        + ret.query.Provider.FormatParameterForSql(high);
 
-                    ret.query.Params[tableName + "_" + name] = val1;
-                    ret.query.Params[tableName + "_" + "Another_" + name] = val2;
+                    ret.query.Params[low] = val1;
+                    ret.query.Params[high] = val2;
                 }
             }
             else
             {
-                ret.sqlString += val1.ToString() + " AND " + val2.ToString();
+                ret.sqlString += Values.Literal(val1) + " AND " + Values.Literal(val2);
             }
         }
         ret.prevOp = ConditionOp.Between;
@@ -186,24 +188,26 @@ public class Condition
             {
                 if (ret.query.IsSingleTableQuery)
                 {
-                    ret.sqlString += ret.query.Provider.FormatParameterForSql(ret.name) + " AND "
-                        + ret.query.Provider.FormatParameterForSql("_Another_" + ret.name);
+                    string low = ret.query.NewParamName(ret.name), high = ret.query.NewParamName("_Another_" + ret.name);
+                    ret.sqlString += ret.query.Provider.FormatParameterForSql(low) + " AND "
+                        + ret.query.Provider.FormatParameterForSql(high);
 
-                    ret.query.Params[name] = val1;
-                    ret.query.Params["_Another_" + name] = val2;
+                    ret.query.Params[low] = val1;
+                    ret.query.Params[high] = val2;
                 }
                 else
                 {
-                    ret.sqlString += ret.query.Provider.FormatParameterForSql(ret.tableName + "_" + ret.name) + " AND "
-                        + ret.query.Provider.FormatParameterForSql(ret.tableName + "_Another_" + ret.name);
+                    string low = ret.query.NewParamName(ret.tableName + "_" + ret.name), high = ret.query.NewParamName(ret.tableName + "_Another_" + ret.name);
+                    ret.sqlString += ret.query.Provider.FormatParameterForSql(low) + " AND "
+                        + ret.query.Provider.FormatParameterForSql(high);
 
-                    ret.query.Params[tableName + "_" + name] = val1;
-                    ret.query.Params[tableName + "_" + "Another_" + name] = val2;
+                    ret.query.Params[low] = val1;
+                    ret.query.Params[high] = val2;
                 }
             }
             else
             {
-                ret.sqlString += val1.ToString() + " AND "+val2.ToString();
+                ret.sqlString += Values.Literal(val1) + " AND " + Values.Literal(val2);
             }
         }
         ret.prevOp = ConditionOp.NotBetween;
@@ -252,14 +256,14 @@ public class Condition
                 }
                 if (query.IsParamQuery)
                 {
-                    string paramName = (query.IsSingleTableQuery ? name : tableName + "_" + name) + suffix + index;
+                    string paramName = query.NewParamName((query.IsSingleTableQuery ? name : tableName + "_" + name) + suffix + index);
                     index++;
                     list += query.Provider.FormatParameterForSql(paramName) + ",";
                     query.Params[paramName] = item;
                 }
                 else
                 {
-                    list += item.ToString() + ",";
+                    list += Values.Literal(item) + ",";
                 }
             }
         }
@@ -268,6 +272,8 @@ public class Condition
 
     public Condition In(string selectSql)
     {
+        // A single string value binds here; one that is no SELECT is a value.
+        if (!Ex.IsSelect(selectSql)) return In(new object[] { selectSql });
         Condition ret = this.Clone();
         if (selectSql != null && selectSql.Trim().Length > 12)
         {
@@ -279,6 +285,7 @@ public class Condition
     }
     public Condition NotIn(string selectSql)
     {
+        if (!Ex.IsSelect(selectSql)) return NotIn(new object[] { selectSql });
         Condition ret = this.Clone();
         if (selectSql != null && selectSql.Trim().Length > 12)
         {
@@ -470,7 +477,7 @@ public class Condition
             con.Parse(ConditionOp.Like, val);
             con.prevOp = ConditionOp.Like;
         }
-        else if (objType.IsValueType)
+        else
         {
             con.Parse(ConditionOp.Mode, val);
             con.prevOp = ConditionOp.Mode;
@@ -933,7 +940,7 @@ public class Condition
                 case ConditionOp.Like: sb.Append(" LIKE "); break;
                 case ConditionOp.NotLike: sb.Append(" NOT LIKE "); break;
             }
-            sb.Append(val);
+            sb.Append(Values.Literal(val));
         }
 
     }
@@ -944,6 +951,7 @@ public class Condition
         {
             ParseCompareForOther(ref sb, val, op);
         }
+        if (AbtractCriteria.IsNumeric(val)) val = Convert.ToString(val, System.Globalization.CultureInfo.InvariantCulture);
         switch (op)
         {
             case ConditionOp.Add: sb.Append(" + ").Append(val.ToString()); break;
@@ -1102,7 +1110,8 @@ public class Condition
 
     public Condition Clone()
     {
-        Condition c = new Condition(tableName, name);
+        Condition c = new Condition(name);
+        c.tableName = this.tableName;
         c.alias = this.alias;
         c.isIgnoreCase = this.isIgnoreCase;
         c.prevOp = this.prevOp;

@@ -52,8 +52,8 @@ namespace NDO
 		public static ICriteria In(string columnName, string selectSql)
 		{
 			// With exactly two string arguments, C# overload resolution picks this subquery
-			// overload over the params overload. In("col", "x") therefore treats "x" as SQL text,
-			// not as a single value.
+			// overload over the params overload. A second string that is no SELECT is a value.
+			if (!IsSelect(selectSql)) return new InCriteria(columnName, new object[] { selectSql });
 			return new InCriteria(columnName, selectSql);
 		}
 
@@ -76,8 +76,7 @@ namespace NDO
 		/// <returns>创建的条件</returns>
 		public static ICriteria In(string columnName, params object[] values)
 		{
-			// A single string value lands on the subquery overload above. Only non-string values,
-			// or two or more values, reach this one.
+			// One or two string values land on the string overloads, which hand them on as values.
 			return new InCriteria(columnName, values);
 		}
 
@@ -91,8 +90,9 @@ namespace NDO
 		public static ICriteria In(string tableName, string columnName, string selectSql)
 		{
 			// Three string arguments bind here rather than to In(columnName, params object[]),
-			// because an exact string match beats params expansion. In("col", "a", "b") means
-			// table "col", column "a" and subquery "b".
+			// because an exact string match beats params expansion. When the third is no SELECT,
+			// In("col", "a", "b") means column "col" with the values "a" and "b".
+			if (!IsSelect(selectSql)) return new InCriteria(tableName, new object[] { columnName, selectSql });
 			return new InCriteria(tableName, columnName, selectSql);
 		}
 
@@ -120,6 +120,14 @@ namespace NDO
 			// Reached with a table name only when the values cannot bind to the string subquery
 			// overload, for example when there are two or more values or a non-string value.
 			return new InCriteria(tableName, columnName, values);
+		}
+
+		/// <summary>
+		/// Whether a string handed to an In overload is a subquery; null stays one, as before.
+		/// </summary>
+		internal static bool IsSelect(string sql)
+		{
+			return sql == null || sql.TrimStart().StartsWith("SELECT", System.StringComparison.OrdinalIgnoreCase);
 		}
 
 		/// <summary>

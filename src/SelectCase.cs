@@ -196,6 +196,8 @@ namespace NDO
 				{
 					sb.Append("LOWER(");
 				}
+				// A column without a table belongs to the query's main table.
+				if(tableName == null || tableName.Trim() == "") tableName = query.MainTable;
                    				
 				if(!query.IsSingleTableQuery)
 				{
@@ -259,6 +261,9 @@ namespace NDO
 				case DbType.Date:
 				case DbType.DateTime:
 				case DbType.Time:
+				case DbType.DateTime2:
+				case DbType.DateTimeOffset:
+				case DbType.Guid:
 					cs.sb.Append("'").Append(con.ToString().Replace("'", "''")).Append("'");
 					break;
 				default:

@@ -143,17 +143,19 @@ namespace NDO
 				{
 					if(!query.IsSingleTableQuery)
 					{
-						sqlQuery += this.Query.Provider.FormatParameterForSql(this.tableName + "_" + this.columnName) + " AND "
-							+ this.Query.Provider.FormatParameterForSql(this.tableName + "_Another_" + this.columnName);
-						query.Params.Add(this.tableName+"_"+this.columnName,paraDot);
-						query.Params.Add(this.tableName+"_Another_"+this.columnName,paraAnoDot);
+						string low = query.NewParamName(this.tableName + "_" + this.columnName), high = query.NewParamName(this.tableName + "_Another_" + this.columnName);
+						sqlQuery += this.Query.Provider.FormatParameterForSql(low) + " AND "
+							+ this.Query.Provider.FormatParameterForSql(high);
+						query.Params.Add(low,paraDot);
+						query.Params.Add(high,paraAnoDot);
 					}
 					else
 					{
-						sqlQuery += this.Query.Provider.FormatParameterForSql(this.columnName) + " AND "
-							+ this.Query.Provider.FormatParameterForSql("_Another_" + this.columnName);
-						query.Params.Add(this.columnName,paraDot);
-						query.Params.Add("_Another_"+this.columnName,paraAnoDot);
+						string low = query.NewParamName(this.columnName), high = query.NewParamName("_Another_" + this.columnName);
+						sqlQuery += this.Query.Provider.FormatParameterForSql(low) + " AND "
+							+ this.Query.Provider.FormatParameterForSql(high);
+						query.Params.Add(low,paraDot);
+						query.Params.Add(high,paraAnoDot);
 					}
 				}
 				else

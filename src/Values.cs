@@ -47,8 +47,8 @@ namespace NDO
 		}
 
 		/// <summary>
-		/// A value as SQL text: numbers as they are, NULL, anything else quoted with its quotes
-		/// doubled, as the criteria write their values.
+		/// A value as SQL text: numbers in the invariant culture, NULL, anything else quoted with its
+		/// quotes doubled, as the criteria write their values.
 		/// </summary>
 		internal static string Literal(object value)
 		{
@@ -58,7 +58,7 @@ namespace NDO
 			}
 			if (AbtractCriteria.IsNumeric(value))
 			{
-				return value.ToString();
+				return System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			return "'" + value.ToString().Replace("'", "''") + "'";
 		}

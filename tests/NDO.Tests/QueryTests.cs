@@ -1,6 +1,8 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace NDO.Tests
@@ -27,6 +29,10 @@ namespace NDO.Tests
 			DataTable joined = q.GetDataTable();
 			Assert.Equal(new object[] { "dan", "cid" }, Column(joined, "name"));
 			Assert.Equal(new object[] { "tech", "tech" }, Column(joined, "kind"));
+			q = new Query("Person", "p", db);
+			q.InnerJoin("Dept").As("d").On("p.dept_id", "d.id").Select(q.Column("p", "id"), q.Case("age").When(40).Then("old").Else("young").End().As("band"))
+				.Where(Ex.Equals("d", "name", "it")).Asc("p.id");
+			Assert.Equal(new object[] { "old", "young" }, Column(q.GetDataTable(), "band"));
 
 			q = new Query("Person", db);
 			DataTable grouped = q.Count("Person", "id", "n").Sum("Person", "age", "total").Select("dept_id").Where(Ex.NotEquals("name", "eve")).GroupBy("dept_id").Asc("dept_id").GetDataTable();
@@ -58,6 +64,8 @@ namespace NDO.Tests
 			Assert.Equal(new object[] { 2, 3 }, ids(Ex.Or("age", Op.LessThan, 26, Op.GreaterThan, 36)));
 			Assert.Equal(new object[] { 3, 4 }, ids(Ex.Not(Ex.Equals("dept_id", 1))));
 			Assert.Equal(new object[] { 1 }, ids(Ex.Like("name", "a%")));
+			Assert.Equal(new object[] { 1, 2 }, ids(Ex.In("name", "ann", "bob")));
+			Assert.Equal(new object[] { 3 }, ids(Ex.In("name", "cid")));
 
 			Query q = new Query("Person", db);
 			Assert.Equal(new object[] { 3 }, Column(q.NewWhere("age", Op.GreaterThan, 26).And("dept_id", 2).Not(Ex.Equals("name", "eve")).GetDataTable(), "id"));
@@ -72,6 +80,12 @@ namespace NDO.Tests
 			Assert.Equal(new object[] { 1, 2 }, Column(q.Where(q.NewCondition("dept_id").In(new Query("Dept", db).Select("id").Where("name", "sales"))).Asc("id").GetDataTable(), "id"));
 			q = new Query("Person", db);
 			Assert.Equal(new object[] { 2, 1 }, Column(q.Where(q.NewCondition("age").Between(20, 30)).Desc("id").GetDataTable(), "id"));
+			q = new Query("Person", db);
+			Condition plain = new Condition("age");
+			plain.Query = q;
+			Assert.Equal(new object[] { 1, 5 }, Column(q.Where(plain.Between(30, 35)).Asc("id").GetDataTable(), "id"));
+			q = new Query("Person", db);
+			Assert.Equal(new object[] { 5 }, Column(q.Where(q.NewCondition("name").In("eve")).GetDataTable(), "id"));
 			q = new Query("Person", db);
 			Assert.Equal(new object[] { 3, 5 }, Column(q.Filter("age > @minAge AND name <> 'o''x'").AddParam("minAge", 30).Asc("id").GetDataTable(), "id"));
 		}
@@ -96,6 +110,10 @@ namespace NDO.Tests
 			Assert.Equal(new object[] { 1, 5 }, Column(q.Where((q.NewCondition("age") >= 30) & (q.NewCondition("age") < 36)).Asc("id").GetDataTable(), "id"));
 			q = new Query("Person", db);
 			Assert.Equal(new object[] { 3, 5 }, Column(q.Where((q.NewCondition("age") + 5) > 38).Asc("id").GetDataTable(), "id"));
+			q = new Query("Person", db);
+			Assert.Equal(new object[] { 1, 5 }, Column(q.NewWhere("age", Op.GreaterThan, 20).And(Ex.Between("age", 30, 35)).GetDataTable(), "id"));
+			q = new Query("Person", db);
+			Assert.Equal(new object[] { 1, 5 }, Column(q.Where((q.NewCondition("age") > 20) & q.NewCondition("age").Between(30, 35)).Asc("id").GetDataTable(), "id"));
 		}
 
 		[Fact]
@@ -183,6 +201,30 @@ namespace NDO.Tests
 			q = new Query("Dept", db);
 			q.IsParamQuery = false;
 			Assert.Equal(new object[] { 3 }, Column(q.Where(Ex.In("name", new object[] { "it's", "none" })).GetDataTable(), "id"));
+			q = new Query("Person", db);
+			q.IsParamQuery = false;
+			Assert.Equal(new object[] { 3 }, Column(q.Where(q.NewCondition("name") == "cid").GetDataTable(), "id"));
+			q = new Query("Person", db);
+			q.IsParamQuery = false;
+			Assert.Equal(new object[] { 2, 3 }, Column(q.Where(q.NewCondition("name").Between("b", "cz")).Asc("id").GetDataTable(), "id"));
+			q = new Query("Person", db);
+			q.IsParamQuery = false;
+			Assert.Equal(new object[] { 1, 5 }, Column(q.Where(q.NewCondition("name").In("ann", "eve")).Asc("id").GetDataTable(), "id"));
+
+			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				q = new Query("Person", db);
+				q.IsParamQuery = false;
+				Assert.Equal(new object[] { 3, 5 }, Column(q.Where(Ex.GreatThan("age", 34.5)).Asc("id").GetDataTable(), "id"));
+				q = new Query("Person", db);
+				Assert.Equal(new object[] { 3, 5 }, Column(q.Where((q.NewCondition("age") + 0.5) > 35).Asc("id").GetDataTable(), "id"));
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]
