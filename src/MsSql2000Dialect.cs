@@ -20,9 +20,11 @@ namespace NDO
             }
 
             int top = currentPageIndex * pageSize;
+            // A descending page goes on below the smallest key of the pages before it.
+            bool desc = orderBy != null && orderBy.Trim().ToUpper() == "DESC";
 
-            string sql = "SELECT TOP {0} *  FROM {1} WHERE {2} > (SELECT MAX({2}) FROM ( SELECT TOP {3} {2} FROM {1} ORDER BY {2} {4}) AS TMP) ORDER BY {2} {4}";
-            return string.Format(sql, pageSize.ToString(), tableName, primaryKeyName, top.ToString(), orderBy);
+            string sql = "SELECT TOP {0} *  FROM {1} WHERE {2} {5} (SELECT {6}({2}) FROM ( SELECT TOP {3} {2} FROM {1} ORDER BY {2} {4}) AS TMP) ORDER BY {2} {4}";
+            return string.Format(sql, pageSize.ToString(), tableName, primaryKeyName, top.ToString(), orderBy, desc ? "<" : ">", desc ? "MIN" : "MAX");
 
         }
 
@@ -34,10 +36,11 @@ namespace NDO
             }
 
             int top = currentPageIndex * pageSize;
+            bool desc = orderBy != null && orderBy.Trim().ToUpper() == "DESC";
 
-            string sqlTemp = "SELECT TOP {0} *  FROM ( {1} ) AS TMP WHERE TMP.{2} > (SELECT MAX(TMP3.{2}) FROM ( SELECT TOP {3} TMP2.{2} FROM ( {1} ) AS TMP2 ORDER BY TMP2.{2} {4}) AS TMP3) ORDER BY TMP.{2} {4}";
+            string sqlTemp = "SELECT TOP {0} *  FROM ( {1} ) AS TMP WHERE TMP.{2} {5} (SELECT {6}(TMP3.{2}) FROM ( SELECT TOP {3} TMP2.{2} FROM ( {1} ) AS TMP2 ORDER BY TMP2.{2} {4}) AS TMP3) ORDER BY TMP.{2} {4}";
             //        previous single page data ID max               current single page data                         previous single page next one data 
-            return string.Format(sqlTemp, pageSize.ToString(), sql, primaryKeyName, top.ToString(), orderBy);
+            return string.Format(sqlTemp, pageSize.ToString(), sql, primaryKeyName, top.ToString(), orderBy, desc ? "<" : ">", desc ? "MIN" : "MAX");
         }
 
         #region override

@@ -40,7 +40,8 @@ namespace NDO
 			{
 				foreach (string akey in BaseGetAllKeys())
 				{
-					if (akey.Equals(key))
+					// The base collection compares keys without case, and so does this.
+					if (String.Equals(akey, key, StringComparison.InvariantCultureIgnoreCase))
 					{
 						return true;
 					}

@@ -102,6 +102,7 @@ namespace NDO
                                     {
                                         return DbType.Int32;
                                     }
+                                case 19:
                                 case 20:
                                     {
                                         return DbType.Int64;
@@ -117,7 +118,7 @@ namespace NDO
                             }
                             else
                             {
-                                return DbType.Single;
+                                return DbType.Decimal;
                             }
                         }
                         return DbType.Decimal;

@@ -874,8 +874,8 @@ namespace NDO.Driver
 			System.Text.StringBuilder strb = new System.Text.StringBuilder();
 			TableSchema ts = new TableSchema();
 			ts.Name = tableName;
-			// The schema is cached before it is filled, so a later failure leaves a partly loaded
-			// TableSchema in the cache, and later calls return it as is.
+			// The schema is cached before it is filled; a failure below takes it out again, so a
+			// later call reads it anew.
 			DbSchema.Tables.Add(ts);
 			string[] t1 = new string[4];
 			string[] t2 = new string[5];
@@ -954,6 +954,7 @@ namespace NDO.Driver
 			}	
 			catch(Exception e)
 			{
+				DbSchema.Tables.Remove(tableName);
 				log.Error(e.Message,e);
 			}
 			return ts;
@@ -967,8 +968,7 @@ namespace NDO.Driver
 			}
 			ViewSchema vs = new ViewSchema();
 			vs.Name = vwName;
-			// Cached before loading, so an error below leaves an incomplete ViewSchema cached for
-			// this name.
+			// Cached before loading; an error below takes it out of the cache again.
 			DbSchema.Views.Add(vwName,vs);
 			System.Text.StringBuilder strb = new System.Text.StringBuilder();
 			string[] t = new string[4];
@@ -995,6 +995,7 @@ namespace NDO.Driver
 			}
 			catch(Exception e)
 			{
+				DbSchema.Views.Remove(vwName);
 				log.Error(e.Message,e);
 			}
 			return vs;
@@ -1153,7 +1154,16 @@ namespace NDO.Driver
 				{
 					if(dll.ToLower().EndsWith(".dll"))
 					{
-						System.Reflection.Assembly asm = System.Reflection.Assembly.LoadFile(dll);
+						System.Reflection.Assembly asm;
+						// A native DLL beside the assemblies is no provider; it is passed over.
+						try
+						{
+							asm = System.Reflection.Assembly.LoadFile(dll);
+						}
+						catch(BadImageFormatException)
+						{
+							continue;
+						}
 						if(SearchProviderType(asm, providerAssemblyName,connectionTypeName,dataParameterTypeName,commandTypeName,dataAdapterTypeName))
 						{
 							break;
@@ -1191,8 +1201,9 @@ namespace NDO.Driver
 
 		#region Singleton
 		/// <summary>
-		/// These prototypes are static, so they are shared by all reflection drivers. Each clone of
-		/// the connection takes the connection string of the driver that makes it.
+		/// These prototypes are static, so they are shared by all reflection drivers. A driver whose
+		/// provider types differ makes its own prototype anew. Each clone of the connection takes
+		/// the connection string of the driver that makes it.
 		/// </summary>
 		private static IDbConnection conn;
 		private static IDbCommand cmd;
@@ -1238,7 +1249,7 @@ namespace NDO.Driver
 
 		public override IDbConnection CreateConnection()
 		{
-			if(null == ReflectionBaseDriver.conn)
+			if(null == ReflectionBaseDriver.conn || ReflectionBaseDriver.conn.GetType() != ConnectionType)
 			{
 				ReflectionBaseDriver.conn = Activator.CreateInstance(ConnectionType) as IDbConnection;					
 				ReflectionBaseDriver.conn.ConnectionString = ConnectionString;
@@ -1252,7 +1263,7 @@ namespace NDO.Driver
 
 		public override IDbCommand CreateCommand()
 		{
-			if(null == ReflectionBaseDriver.cmd)
+			if(null == ReflectionBaseDriver.cmd || ReflectionBaseDriver.cmd.GetType() != DbCommandType)
 			{
 				ReflectionBaseDriver.cmd = Activator.CreateInstance(DbCommandType) as IDbCommand;			
 			}
@@ -1261,7 +1272,7 @@ namespace NDO.Driver
 
 		public override IDbDataAdapter CreateDataAdapter()
 		{
-			if(null == ReflectionBaseDriver.adp)
+			if(null == ReflectionBaseDriver.adp || ReflectionBaseDriver.adp.GetType() != DataAdapterType)
 			{
 				ReflectionBaseDriver.adp  = Activator.CreateInstance(DataAdapterType) as IDbDataAdapter;
 			}
@@ -1270,7 +1281,7 @@ namespace NDO.Driver
 			
 		public override IDbDataParameter CreateParameter()
 		{
-			if(null == ReflectionBaseDriver.param)
+			if(null == ReflectionBaseDriver.param || ReflectionBaseDriver.param.GetType() != DataParameterType)
 			{
 				ReflectionBaseDriver.param = Activator.CreateInstance(DataParameterType) as IDbDataParameter;
 			}
@@ -1410,8 +1421,8 @@ namespace NDO.Driver
 		}
 
 		/// <summary>
-		/// Cached like the other drivers: the schema is registered before it is read, so a failed
-		/// read stays cached as it is.
+		/// Cached like the other drivers: the schema is registered before it is read, and a failed
+		/// read takes it out again.
 		/// </summary>
 		public override TableSchema GetTableSchema(string tableName)
 		{
@@ -1448,6 +1459,7 @@ namespace NDO.Driver
 			}
 			catch(Exception e)
 			{
+				DbSchema.Tables.Remove(tableName);
 				log.Error(e.Message,e);
 			}
 			return ts;
@@ -1471,6 +1483,7 @@ namespace NDO.Driver
 			}
 			catch(Exception e)
 			{
+				DbSchema.Views.Remove(vwName);
 				log.Error(e.Message,e);
 			}
 			return vs;

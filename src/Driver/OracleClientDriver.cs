@@ -341,8 +341,8 @@ namespace NDO.Driver
 			TableSchema tb=new TableSchema();
 			tb.Name=tableName;
 
-			// The table is cached before loading, so if loading fails the partially filled schema
-			// stays cached and later calls return it without retrying.
+			// The table is cached before loading; if loading fails it is taken out again, so a
+			// later call retries.
 			this.DbSchema.Tables.Add(tb);
 			try
 			{
@@ -360,6 +360,7 @@ namespace NDO.Driver
 			}
 			catch(Exception exp)
 			{
+				this.DbSchema.Tables.Remove(tableName);
 				log.Error(exp.Message,exp);
 			}
 			return tb;
@@ -386,6 +387,7 @@ namespace NDO.Driver
 			}
 			catch(Exception exp)
 			{
+				this.DbSchema.Views.Remove(vwName);
 				log.Error(exp.Message,exp);
 			}
 			return vw;

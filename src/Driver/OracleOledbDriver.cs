@@ -94,7 +94,7 @@ namespace NDO.Driver
 			colSchema.Order=short.Parse(row["ORDINAL_POSITION"].ToString());
 			colSchema.IsNullable=bool.Parse(row["IS_NULLABLE"].ToString());
 			if(!row.IsNull("NUMERIC_PRECISION"))
-				colSchema.Length=(int)row["NUMERIC_PRECISION"];
+				colSchema.Length=int.Parse(row["NUMERIC_PRECISION"].ToString());
 			if(!row.IsNull("NUMERIC_SCALE"))
 				colSchema.Scale=int.Parse(row["NUMERIC_SCALE"].ToString());
 			if(!row.IsNull("DESCRIPTION"))

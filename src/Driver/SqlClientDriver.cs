@@ -43,7 +43,7 @@ namespace NDO.Driver
 												[Name]               = clmns.[name],
 												[ColumnType]         = usrt.[name],
 												[SystemType]         = ISNULL(baset.[name], N''),
-												[Length]             = CAST(CASE WHEN baset.[name] IN (N'char', N'varchar',N'nchar', N'nvarchar') THEN clmns.prec WHEN baset.[name] IN ( N'binary', N'varbinary',N'sql_variant',N'image',N'text',N'ntext') THEN clmns.xprec ELSE clmns.length END AS INT),
+												[Length]             = CAST(CASE WHEN baset.[name] IN (N'char', N'varchar',N'nchar', N'nvarchar') THEN clmns.prec WHEN baset.[name] IN (N'sql_variant',N'image',N'text',N'ntext') THEN clmns.xprec ELSE clmns.length END AS INT),
 												[Precision]          = CAST(clmns.[xprec] AS INT),
 												[Scale]              = CAST(clmns.[xscale] AS INT),
 												[IsNullable]         = CASE CAST(clmns.[isnullable] AS BIT) WHEN 1 THEN 'true' ELSE 'false' END,
@@ -197,9 +197,8 @@ namespace NDO.Driver
 			TableSchema tbSchema = new TableSchema();
 			
 			tbSchema.Name = tableName;
-			// Registered in the cache before any query runs, so a repeat call returns this object
-			// even when gathering fails below; a failed load leaves a partly filled schema cached
-			// for the rest of the session.
+			// Registered in the cache before any query runs; a failed load below takes it out
+			// again, so a later call gathers it anew.
 			this.DbSchema.Tables.Add(tbSchema);
 					// Three result sets come back in this order: columns, primary key columns, and
 					// foreign keys that point at this table. The loops below read them by index 0,
@@ -256,6 +255,7 @@ namespace NDO.Driver
 					{
 						// Errors are logged and swallowed, so callers always get a schema object
 						// and must not treat a returned value as proof of a full load.
+						this.DbSchema.Tables.Remove(tableName);
 						log.Error(e.Message,e);
 					}
 			return tbSchema;
@@ -268,8 +268,8 @@ namespace NDO.Driver
 			}
 			ViewSchema vwSchema = new ViewSchema();
 			vwSchema.Name = vwName;
-			// As with tables, the view is cached before it is loaded, so a failed load is not
-			// retried.
+			// As with tables, the view is cached before it is loaded and taken out again when the
+			// load fails.
 			this.DbSchema.Views.Add(vwName,vwSchema);
 			StringBuilder sb = new StringBuilder();
 			#region gather tableschema
@@ -294,7 +294,7 @@ namespace NDO.Driver
 				}
 				catch(Exception ex)
 				{
-
+					this.DbSchema.Views.Remove(vwName);
 					log.Error(ex.Message,ex);
 
 				}

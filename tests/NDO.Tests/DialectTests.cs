@@ -20,6 +20,20 @@ namespace NDO.Tests
 				PrepareFilter(filter);
 				return filter;
 			}
+
+			public BaseColumnSchema Column(ushort precision)
+			{
+				DataTable table = new DataTable();
+				table.Columns.Add("NUMERIC_PRECISION", typeof(ushort));
+				foreach (string name in new[] { "COLUMN_NAME", "DATA_TYPE", "ORDINAL_POSITION", "IS_NULLABLE", "NUMERIC_SCALE", "DESCRIPTION" })
+				{
+					table.Columns.Add(name);
+				}
+				DataRow row = table.Rows.Add(precision, "id", (int)OleDbType.Numeric, 1, "false", 0, null);
+				BaseColumnSchema col = new BaseColumnSchema();
+				LoadColumn(row, col);
+				return col;
+			}
 		}
 
 		private class ProcedureNameProbe : SqlOledbDriver
@@ -86,12 +100,14 @@ namespace NDO.Tests
 			Assert.Equal("SELECT TOP 10 *  FROM t WHERE id > (SELECT MAX(id) FROM ( SELECT TOP 20 id FROM t ORDER BY id ASC) AS TMP) ORDER BY id ASC", sql.GenerateSqlForPageByTableName("t", 2, 10, "id", "ASC"));
 			Assert.Equal("SELECT TOP 5 * FROM ( SELECT a FROM t ) AS TMP ORDER BY id DESC", sql.GenerateSqlForPageBySql("SELECT a FROM t", 0, 5, "id", "DESC"));
 			Assert.Contains("SELECT TOP 5 TMP2.id FROM ( SELECT a FROM t ) AS TMP2", sql.GenerateSqlForPageBySql("SELECT a FROM t", 1, 5, "id", "ASC"));
+			Assert.Equal("SELECT TOP 10 *  FROM t WHERE id < (SELECT MIN(id) FROM ( SELECT TOP 20 id FROM t ORDER BY id DESC) AS TMP) ORDER BY id DESC", sql.GenerateSqlForPageByTableName("t", 2, 10, "id", "DESC"));
 			Assert.True(sql.SupportsIdentitySelectInInsert);
 			Assert.Equal("select CAST( SCOPE_IDENTITY() AS BIGINT)", sql.IdentitySelectString);
 
 			Dialect access = new MsAccessDialect();
 			Assert.Equal("SELECT TOP 10 * FROM t ORDER BY id ASC", access.GenerateSqlForPageByTableName("t", 0, 10, "id", "ASC"));
 			Assert.Contains("SELECT TOP 10 id FROM t ORDER BY id ASC", access.GenerateSqlForPageByTableName("t", 1, 10, "id", "ASC"));
+			Assert.Contains("WHERE TMP.id < (SELECT MIN(TMP3.id)", access.GenerateSqlForPageBySql("SELECT a FROM t", 1, 5, "id", "DESC"));
 			Assert.False(access.SupportsIdentitySelectInInsert);
 			Assert.Equal("select @@identity", access.IdentitySelectString);
 
@@ -154,7 +170,8 @@ namespace NDO.Tests
 		[InlineData(typeof(OracleDialect), "NUMBER", 10, 0, DbType.Int32, 10)]
 		[InlineData(typeof(OracleDialect), "NUMBER", 20, 0, DbType.Int64, 20)]
 		[InlineData(typeof(OracleDialect), "NUMBER", 19, 1, DbType.Currency, 19)]
-		[InlineData(typeof(OracleDialect), "NUMBER", 19, 0, DbType.Single, 19)]
+		[InlineData(typeof(OracleDialect), "NUMBER", 19, 0, DbType.Int64, 19)]
+		[InlineData(typeof(OracleDialect), "NUMBER", 19, 2, DbType.Decimal, 19)]
 		[InlineData(typeof(OracleDialect), "NUMBER", 8, 2, DbType.Decimal, 8)]
 		[InlineData(typeof(OracleDialect), "CHAR", 0, 0, DbType.AnsiStringFixedLength, 0)]
 		[InlineData(typeof(OracleDialect), "DATE", 0, 0, DbType.DateTime, 0)]
@@ -174,6 +191,9 @@ namespace NDO.Tests
 			OwnerProbe oracle = new OwnerProbe();
 			oracle.ConnectionString = "Provider=MSDAORA;Data Source=orcl;User ID=scott;Password=tiger";
 			Assert.Equal("SCOTT", oracle.Filter()[1]);
+			BaseColumnSchema number = oracle.Column(10);
+			Assert.Equal(10, number.Length);
+			Assert.Equal(DbType.Int32, number.DbType);
 
 			ProcedureNameProbe sql = new ProcedureNameProbe();
 			Assert.Null(sql.Check("dt_helper;1"));

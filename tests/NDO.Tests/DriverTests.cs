@@ -6,6 +6,14 @@ namespace NDO.Tests
 {
 	public class DriverTests
 	{
+		private class OdbcByReflection : ReflectionBaseDriver
+		{
+			public OdbcByReflection() : base("System.Data", "System.Data.Odbc.OdbcConnection", "System.Data.Odbc.OdbcParameter",
+				"System.Data.Odbc.OdbcCommand", "System.Data.Odbc.OdbcDataAdapter")
+			{
+			}
+		}
+
 		[Fact]
 		public void InstanceComesFromAppConfig()
 		{
@@ -53,6 +61,10 @@ namespace NDO.Tests
 			Assert.Equal("information_schema", NDOManager.GetInstance(other).CreateStatement("SELECT DATABASE()").GetScalar());
 			Assert.Equal("ndo_test", NDOManager.Instance.CreateStatement("SELECT DATABASE()").GetScalar());
 			Assert.False(other.DbSchema.TableList.Contains("Person"));
+			DBDriver odbc = new OdbcByReflection();
+			odbc.ConnectionString = "DSN=ndo";
+			Assert.IsType<System.Data.Odbc.OdbcConnection>(odbc.CreateConnection());
+			Assert.IsType<System.Data.Odbc.OdbcCommand>(odbc.CreateCommand());
 		}
 
 		[Fact]

@@ -29,6 +29,11 @@ namespace NDO.Tests
 			Assert.True(person.Columns["age"].IsNullable);
 			Assert.Equal("free text", person.Columns["note"].Comment);
 			Assert.Same(person, driver.GetTableSchema("Person"));
+			TestDb.Run("DROP TABLE IF EXISTS Later");
+			Assert.Empty(driver.GetTableSchema("Later").Columns);
+			TestDb.Run("CREATE TABLE Later (id INT)");
+			Assert.Single(driver.GetTableSchema("Later").Columns);
+			TestDb.Run("DROP TABLE Later");
 
 			TableSchema item = driver.GetTableSchema("Item");
 			Assert.True(item.Columns["id"].IsIndentity);
