@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Diagnostics;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using NDO.Common;
 using NDO.Common.Log;
@@ -143,6 +145,7 @@ namespace NDO
         /// <param name="propertyName">属性名</param>
         /// <param name="type">类型</param>
         /// <param name="column">字段名</param>
+		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected static void RegisteHasMany(string propertyName, Type type, string column)
 		{
 			ArgumentValidation.CheckForEmptyString(propertyName, "propertyName");
@@ -158,12 +161,12 @@ namespace NDO
 			hasManyObj.type = type;
 			hasManyObj.column = column;
 			
-			// hasManys is static and shared by every entity type, keyed only by property name.
-			// Registering the same property name twice, even from different types, throws
-			// ArgumentException from Hashtable.Add.
+			// hasManys is static and shared by every entity type, keyed by the registering type and
+			// the property name, so two types may use the same name. Registering it twice from one
+			// type throws ArgumentException from Hashtable.Add.
 			lock (hasManys)
 			{
-				hasManys.Add(propertyName, hasManyObj);
+				hasManys.Add(new StackFrame(1).GetMethod().DeclaringType.FullName + "." + propertyName, hasManyObj);
 			}
 		}
 
@@ -175,6 +178,7 @@ namespace NDO
         /// <param name="column">字段名</param>
         /// <param name="orderBy">orderBy</param>
         /// <param name="filter">filter</param>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         protected static void RegisteHasMany(string propertyName, Type type, string column, string orderBy,
             string filter)
         {
@@ -195,7 +199,7 @@ namespace NDO
             
             lock (hasManys)
             {
-                hasManys.Add(propertyName, hasManyObj);
+                hasManys.Add(new StackFrame(1).GetMethod().DeclaringType.FullName + "." + propertyName, hasManyObj);
             }
             // Blank or whitespace-only orderBy and filter values are not stored, so GetMany sees
             // them as null.
@@ -228,7 +232,10 @@ namespace NDO
 
 			IList result = null;
 			
-			HasMany hasManyObj = hasManys[propertyName] as HasMany;
+			// Registered by this type or by one it derives from.
+			HasMany hasManyObj = null;
+			for (Type t = GetType(); hasManyObj == null && t != null; t = t.BaseType)
+				hasManyObj = hasManys[t.FullName + "." + propertyName] as HasMany;
 			
 			// A throwaway instance of the child type is created only to find out its table name.
 			ActiveRecord tempRecord = Activator.CreateInstance(hasManyObj.Type) as ActiveRecord;
@@ -574,9 +581,8 @@ namespace NDO
 			}
 	        finally
 	        {
-	            // If GetReader throws, dr is still null at this point, and the original exception
-	            // is replaced by a NullReferenceException.
-	            dr.Close();
+	            // If GetReader throws, dr is still null and the original exception goes on.
+	            if (dr != null) dr.Close();
 	        }
 		}
 		
@@ -611,7 +617,7 @@ namespace NDO
 			}
 	        finally
 	        {
-	            dr.Close();
+	            if (dr != null) dr.Close();
 	        }
 		}
 		
@@ -641,6 +647,9 @@ namespace NDO
                 }
                 catch (Exception)
                 {
+                    // A field that cannot be read fails the load, so a partly filled record is not
+                    // taken for a loaded one.
+                    throw;
                 }
             }
             finally

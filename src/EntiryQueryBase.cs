@@ -255,11 +255,12 @@ namespace NDO
 
         private string UpdateSimpleBuild()
         {
+            // A key that is also set in SET gets a parameter of its own here.
             string sql = new StringBuilder(GetUpdateSql()).Append(Environment.NewLine).Append("WHERE")
-                    .Append(Cons.NewLineTab).Append((Table as TableSchema).key.Columns[0].Name).
-                    Append(" = ").Append(driver.FormatParameterForSql((Table as TableSchema).key.Columns[0].Name)).ToString();
+                    .Append(Cons.NewLineTab).Append(Quote((Table as TableSchema).key.Columns[0].Name)).
+                    Append(" = ").Append(driver.FormatParameterForSql(NewParamName((Table as TableSchema).key.Columns[0].Name))).ToString();
 
-            parameters.Add((Table as TableSchema).key.Columns[0].Name, ID);
+            parameters.Add(NewParamName((Table as TableSchema).key.Columns[0].Name), ID);
 
             return sql;
         }
@@ -329,7 +330,7 @@ namespace NDO
         private string DeleteSimpleBuild()
         {
             string sql = new StringBuilder("DELETE FROM ").Append(Quote(this.Table.Name)).Append(Environment.NewLine)
-                .Append("WHERE").Append(Cons.NewLineTab).Append((Table as TableSchema).key.Columns[0].Name).Append(" = ").
+                .Append("WHERE").Append(Cons.NewLineTab).Append(Quote((Table as TableSchema).key.Columns[0].Name)).Append(" = ").
                 Append(driver.FormatParameterForSql((Table as TableSchema).key.Columns[0].Name)).ToString();
 
             parameters.Add((Table as TableSchema).key.Columns[0].Name, ID);

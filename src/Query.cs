@@ -212,7 +212,8 @@ namespace NDO
                 foreach (string key in keys)
                 {
                     name = key.StartsWith("@") ? key : "@" + key;
-                    sql = sql.Replace(name, driver.FormatParameterForSql(key));
+                    // Only the whole token is replaced, so @id does not change the start of @id2.
+                    sql = System.Text.RegularExpressions.Regex.Replace(sql, System.Text.RegularExpressions.Regex.Escape(name) + @"\b", driver.FormatParameterForSql(key));
                 }
             }
 
@@ -1181,12 +1182,14 @@ namespace NDO
         }
 
         /// <summary>
-        /// The count uses only the main table and the active filter, where or condition; joins,
-        /// grouping and ordering are not part of it.
+        /// The count uses the main table with its alias and joins, and the active filter, where or
+        /// condition; grouping and ordering are not part of it.
         /// </summary>
         protected virtual string GenerateCountSql()
         {
             StringBuilder sql = new StringBuilder("SELECT COUNT(*) FROM ").Append(Quote(tableName)); ;
+            if (!IsNullOrEmpty(tableAlias)) sql.Append(" " + tableAlias);
+            foreach (Join join in joins) sql.Append(Environment.NewLine + join.SqlString);
 
             ParseWhere(ref sql, " WHERE ");
 

@@ -20,7 +20,8 @@ namespace NDO.Impl
     {
         /// <summary>
         /// Keyed by the parameter name exactly as the command reports it, so it includes any driver
-        /// prefix. It is cleared and refilled by every execution.
+        /// prefix. It is cleared and refilled by every execution, and again when it is read after
+        /// a reader's run.
         /// </summary>
         private IDictionary outParameters = new HybridDictionary();
 
@@ -28,6 +29,10 @@ namespace NDO.Impl
         {
             get
             {
+                // Parameters still on the command belong to a reader's run; the provider sets
+                // their output values when the reader closes, so they are read again here.
+                if (cmd != null && cmd.Parameters.Count > 0)
+                    PostExecuted();
                 return outParameters;
             }
         }
@@ -317,7 +322,7 @@ namespace NDO.Impl
         /// </summary>
         public object GetOutValue(string paramterName)
         {
-            if (outParameters.Count >= 1)
+            if (OutParams.Count >= 1)
             {
                 if (Db.Driver.UseNamedPrefixInParameter)
                     paramterName = Db.Driver.FormatParameter(paramterName);

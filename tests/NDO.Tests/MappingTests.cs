@@ -82,7 +82,9 @@ namespace NDO.Tests
 				Assert.True(reader.Read());
 				Assert.Equal("ann", reader["name"]);
 			}
+			Assert.Equal(3, Convert.ToInt32(sp["cnt"]));
 			Assert.Equal(3, sp.ForList(typeof(PersonRow)).Count);
+			Assert.Equal(3, Convert.ToInt32(sp.OutParams["@cnt"]));
 			sp.MakeInParam("minAge", 34).Update();
 			Assert.Equal(2, Convert.ToInt32(sp["cnt"]));
 

@@ -33,6 +33,9 @@ namespace NDO.Tests
 			q.InnerJoin("Dept").As("d").On("p.dept_id", "d.id").Select(q.Column("p", "id"), q.Case("age").When(40).Then("old").Else("young").End().As("band"))
 				.Where(Ex.Equals("d", "name", "it")).Asc("p.id");
 			Assert.Equal(new object[] { "old", "young" }, Column(q.GetDataTable(), "band"));
+			q = new Query("Person", "p", db);
+			q.InnerJoin("Dept").As("d").On("p.dept_id", "d.id");
+			Assert.Equal(1L, q.Where(Ex.GreatThan("p", "age", 30)).Count());
 
 			q = new Query("Person", db);
 			DataTable grouped = q.Count("Person", "id", "n").Sum("Person", "age", "total").Select("dept_id").Where(Ex.NotEquals("name", "eve")).GroupBy("dept_id").Asc("dept_id").GetDataTable();

@@ -33,6 +33,26 @@ namespace NDO.Tests
 		}
 	}
 
+	/// <summary>
+	/// A second type over Dept with a relation of the same name as Dept's.
+	/// </summary>
+	public class Division : ActiveRecord
+	{
+		static Division()
+		{
+			RegisteHasMany("Persons", typeof(Person), "dept_id", "id", null);
+		}
+
+		public Division() : base("Dept")
+		{
+		}
+
+		public IList Persons
+		{
+			get { return GetMany("Persons"); }
+		}
+	}
+
 	public class Item : Entity
 	{
 	}
@@ -110,6 +130,9 @@ namespace NDO.Tests
 			Assert.Equal(6, new Person().GetDataTable().Rows.Count);
 
 			Assert.Equal(new object[] { 2, 1 }, Ids(((Dept)ActiveRecord.FindById(typeof(Dept), 1)).Persons));
+			Division sales = new Division();
+			sales.ID = 1;
+			Assert.Equal(new object[] { 1, 2 }, Ids(sales.Persons));
 			Assert.Contains("<b>name</b></td><td>cid</td>", byKey.Inspect());
 			byKey["age"] = 41;
 			Assert.Contains("age: 41", byKey.InspectDirtyColumn(false));
@@ -166,6 +189,9 @@ namespace NDO.Tests
 			ActiveRecord first = new ActiveRecord("Person");
 			first.Load(upper);
 			Assert.Equal(new object[] { 1, "ann" }, new[] { first["id"], first["name"] });
+			IDataReader zeroDate = NDOManager.Instance.CreateStatement("SELECT 1 AS id, 'x' AS title, CAST('0000-00-00' AS DATETIME) AS made").GetReader();
+			zeroDate.Read();
+			Assert.ThrowsAny<Exception>(() => new ActiveRecord("Item").Load(zeroDate));
 			Assert.Equal(new object[] { 3 }, Ids(((Dept)ActiveRecord.FindById(typeof(Dept), 2)).Elders));
 		}
 
