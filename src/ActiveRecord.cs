@@ -139,6 +139,14 @@ namespace NDO
 		#endregion
 		
 		#region RegisteHasMany
+		/// <summary>
+		/// The key of a relation in hasManys: the registering type and the property name.
+		/// </summary>
+		private static string HasManyKey(Type type, string propertyName)
+		{
+			return type.FullName + "." + propertyName;
+		}
+
         /// <summary>
         /// 注册HasMany
         /// </summary>
@@ -166,7 +174,7 @@ namespace NDO
 			// type throws ArgumentException from Hashtable.Add.
 			lock (hasManys)
 			{
-				hasManys.Add(new StackFrame(1).GetMethod().DeclaringType.FullName + "." + propertyName, hasManyObj);
+				hasManys.Add(HasManyKey(new StackFrame(1).GetMethod().DeclaringType, propertyName), hasManyObj);
 			}
 		}
 
@@ -199,7 +207,7 @@ namespace NDO
             
             lock (hasManys)
             {
-                hasManys.Add(new StackFrame(1).GetMethod().DeclaringType.FullName + "." + propertyName, hasManyObj);
+                hasManys.Add(HasManyKey(new StackFrame(1).GetMethod().DeclaringType, propertyName), hasManyObj);
             }
             // Blank or whitespace-only orderBy and filter values are not stored, so GetMany sees
             // them as null.
@@ -235,7 +243,7 @@ namespace NDO
 			// Registered by this type or by one it derives from.
 			HasMany hasManyObj = null;
 			for (Type t = GetType(); hasManyObj == null && t != null; t = t.BaseType)
-				hasManyObj = hasManys[t.FullName + "." + propertyName] as HasMany;
+				hasManyObj = hasManys[HasManyKey(t, propertyName)] as HasMany;
 			
 			// A throwaway instance of the child type is created only to find out its table name.
 			ActiveRecord tempRecord = Activator.CreateInstance(hasManyObj.Type) as ActiveRecord;
