@@ -257,10 +257,11 @@ namespace NDO
         {
             // A key that is also set in SET gets a parameter of its own here.
             string sql = new StringBuilder(GetUpdateSql()).Append(Environment.NewLine).Append("WHERE")
-                    .Append(Cons.NewLineTab).Append(Quote((Table as TableSchema).key.Columns[0].Name)).
-                    Append(" = ").Append(driver.FormatParameterForSql(NewParamName((Table as TableSchema).key.Columns[0].Name))).ToString();
+                    .Append(Cons.NewLineTab).Append(Quote((Table as TableSchema).key.Columns[0].Name)).Append(" = ").ToString();
+            string keyParam = NewParamName((Table as TableSchema).key.Columns[0].Name);
+            sql += driver.FormatParameterForSql(keyParam);
 
-            parameters.Add(NewParamName((Table as TableSchema).key.Columns[0].Name), ID);
+            parameters.Add(keyParam, ID);
 
             return sql;
         }
